@@ -1,0 +1,95 @@
+using UnityEngine;
+
+public class PlayMusicIDOnLayer : MonoBehaviour {
+	
+	InterfaceLayer layer;
+	/// <summary>
+	/// Subscribes on enable and unsubscribes on disable, so a disabled component reacts to nothing
+	/// and handlers are never added twice.
+	/// </summary>
+	void OnEnable () {
+		layer = GetComponent<InterfaceLayer>();
+		if(layer == null){
+			return;
+		}
+		layer.onShowComplete += Show;
+		layer.onHideComplete += Hide;
+	}
+	
+	void OnDisable () {
+		if(layer == null){
+			return;
+		}
+		layer.onShowComplete -= Show;
+		layer.onHideComplete -= Hide;
+	}
+	
+	public string whenIn;
+	public MCC[] conditionalIn;
+	
+	/// <summary>
+	/// whenIn plays first, then the first matching conditional entry. A later Play replaces the
+	/// earlier one through the crossfade.
+	/// </summary>
+	void Show () {
+		if(!string.IsNullOrEmpty (whenIn)){
+			Runner.MusicPlayer.Instance.PlayForID (whenIn);
+		}
+		
+		// Only the first entry whose watched object's own active flag matches whenActive is used.
+		foreach(MCC mcc in conditionalIn){
+			if(mcc.watch == null){
+				continue;
+			}
+			if(mcc.watch.activeSelf){
+				if(mcc.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+					break;
+				}
+			} else {
+				if(!mcc.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+					break;
+				}
+			}
+		}
+	}
+	
+
+	public string whenOut;
+	public MCC[] conditionalOut;
+	
+	/// <summary>
+	/// Follows the same order as Show: the fixed ID first, then the first matching conditional
+	/// entry.
+	/// </summary>
+	void Hide () {
+		if(!string.IsNullOrEmpty (whenOut)){
+			Runner.MusicPlayer.Instance.PlayForID (whenOut);
+		}
+		
+		foreach(MCC mcc in conditionalOut){
+			if(mcc.watch == null){
+				continue;
+			}
+			if(mcc.watch.activeSelf){
+				if(mcc.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+					break;
+				}
+			} else {
+				if(!mcc.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+					break;
+				}
+			}
+		}
+	}
+	
+	[System.Serializable]
+	public class MCC{
+		public string musicID;
+		public GameObject watch;
+		public bool whenActive = true;
+	}	
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+using System.Collections;
+
+namespace Runner{
+	public class TestDifficultyUnlock : MonoBehaviour {
+		public UnlockDifficultyScreen unlockDisplay;
+		public InterfaceLayer mainMenu;
+
+		void OnEnable()
+		{
+			StartCoroutine(Check());
+		}
+		
+		IEnumerator Check()
+		{
+			// Waits briefly, then for the main menu to finish showing, then one more frame before
+			// checking.
+			yield return new WaitForSeconds (0.1f);
+
+			bool completed = false;
+			// The handler is added on every enable and never removed.
+			mainMenu.onShowComplete += delegate{
+				completed = true;
+			};
+
+			while(!completed){yield return null;}
+			
+			yield return null;
+
+			if (unlockDisplay != null){
+				unlockDisplay.CheckUnlock();
+			}
+		}
+	}
+}
