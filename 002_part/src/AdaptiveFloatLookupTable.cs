@@ -175,7 +175,7 @@ public class AdaptiveFloatLookupTable<T>
     /// <param name="highOut"> The higher value. </param>
     /// <param name="lerpValue"> The interpolation factor between the lower and higher value. </param>
     /// <param name="value"> The value to perform closest lookup on. </param>
-    public bool TryLookup( out T lowOut, out T highOut, out float lerpValue, float value )
+    public bool TryLookup( ref T lowOut, ref T highOut, ref float lerpValue, float value )
     {
         // The cached arrays are filled here if AddLookup has never run, and reused on later calls.
         if( keys == null )

@@ -76,7 +76,7 @@ namespace Runner
 					delta = Vector3.zero;
 				}
 			} 
-			else if(contact.contactMode == UIObject.EHitType.peePresssed)
+			else if(contact.contactMode == UIObject.EHitType.held)
 			{
 				if(contact.inputIndex == currentIndex)
 				{

@@ -18,5 +18,9 @@ namespace Runner{
 				}
 			}
 		}
+
+		void OnClick(){
+			LevelManager.difficultyIndex = difficultyIndex;
+		}
 	}
 }

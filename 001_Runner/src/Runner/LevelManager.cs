@@ -171,6 +171,7 @@ namespace Runner
 		{
 			GameplayController.Instance.ResetSpeed();
 			level = lev;
+			if(resetTime) ResetTime();
 			if(availableLevels == null || availableLevels.Length == 0)
 			{
 				Debug.LogError("Error");

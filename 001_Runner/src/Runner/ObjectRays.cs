@@ -40,9 +40,8 @@ namespace Runner
 				dir = tran.position - lastPoint;
 				magnitude = dir.magnitude;
 
-				// lastPoint is never advanced here, so the ray always starts at the first recorded
-				// position.
 				ray = new Ray(lastPoint,dir);
+				lastPoint = tran.position;
 				return ray;
 			}
 		}

@@ -323,16 +323,12 @@ public class SpecialsManager : Singleton<SpecialsManager> {
 		EndOcto();
 	}
 
-	/// <summary>
-	/// activeSpecial stays octopus after this, unlike the other end methods, which reset it to
-	/// none.
-	/// </summary>
 	void EndOcto(){
 		CharacterManager.Instance.forceNoTurn = false;
 		GameplayController.Instance.adjustSpeed = true;
 		CharacterManager.Instance.SetCharacterMode(CharacterManager.ECharacterMode.normal);
 		specialActive = false;
-		activeSpecial = ESpecial.octopus;
+		activeSpecial = ESpecial.none;
 		lastActiveEndTime = Time.time;
 		endSpecial = false;
 

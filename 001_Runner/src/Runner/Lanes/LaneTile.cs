@@ -492,6 +492,7 @@ namespace Runner.Lanes
                         GameObject.Destroy(decorativeObjectTransform.gameObject);
                     }
                 }
+                decorativeObjectTransform = null;
                 toDespawnDeoration = false;
             }
 

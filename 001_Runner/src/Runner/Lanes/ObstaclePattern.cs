@@ -163,8 +163,7 @@ namespace Runner.Lanes
 			}
 
 			/// <summary>
-			/// Returns the row at activeRow, which after a pull is the next row to come, and null
-			/// before the first pull.
+			/// Returns the row just pulled, at activeRow - 1, and null before the first pull.
 			/// </summary>
 			public ObstacleData peekPrevious
 			{
@@ -172,7 +171,7 @@ namespace Runner.Lanes
 				{
 					if (activeRow >= data.Count || activeRow <= 0)
 						return null;
-					return data[activeRow];
+					return data[activeRow - 1];
 				}
 			}
 

@@ -1419,10 +1419,10 @@ namespace Runner.Lanes
                         {
                             if(addTo.tris.Count > (j + baseFaceLoop))
                             {
-                                addTo.tris[j + baseFaceLoop] = md.tris[j];
+                                addTo.tris[j + baseFaceLoop] = md.tris[j] + baseLoop;
                             }else
                             {
-                                addTo.tris.Add(md.tris[j]);
+                                addTo.tris.Add(md.tris[j] + baseLoop);
                             }
                         }
                     }
