@@ -95,6 +95,9 @@ namespace Parse
 						Dictionary<string, object> row = new Dictionary<string, object>();
 						foreach (JsonProperty field in element.EnumerateObject())
 							row[field.Name] = ToValue(field.Value);
+						// A row written by hand gets an id of its class and place, kept at the next write.
+						if (IdOf(row) == null)
+							row["objectId"] = table.Name + "_" + rows.Count;
 						rows.Add(row);
 					}
 					tables[table.Name] = rows;

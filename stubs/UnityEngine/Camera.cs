@@ -12,7 +12,6 @@ namespace UnityEngine
 		[SerializeField] float m_OrthographicSize = 5;
 		[SerializeField] float m_FieldOfView = 60;
 		[SerializeField] float m_NearClipPlane = 0.3f;
-		[SerializeField] float m_FarClipPlane = 1000;
 		[SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
 
 		/// <summary>The enabled camera on an active scene object tagged "MainCamera".</summary>
@@ -30,7 +29,6 @@ namespace UnityEngine
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 
 		/// <summary>The viewport, normalized to the screen (0..1).</summary>
 		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }

@@ -26,6 +26,7 @@ namespace UnityEngine
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<GUIRecord> gui = new List<GUIRecord>();
 		static bool anyDestroyed;
+		static readonly object logLock = new object();
 
 		internal sealed class Invocation
 		{
@@ -61,6 +62,11 @@ namespace UnityEngine
 		/// <summary>Forgets every object and resets time, input, GUI records, screen, prefs and paths.</summary>
 		public static void Reset()
 		{
+			// The old scene is unloaded first (OnDisable, OnDestroy), so nothing keeps handing out its objects.
+			destroyQueue.Clear();
+			foreach (GameObject go in objects)
+				if ((object)go.transform.parent == null) destroyQueue.Add(go);
+			ProcessDestroys();
 			objects.Clear();
 			components.Clear();
 			behaviours.Clear();
@@ -117,9 +123,12 @@ namespace UnityEngine
 		internal static void Log(LogType type, string message)
 		{
 			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
-			Console.WriteLine(prefix + message);
-			Action<LogType, string> handler = logged;
-			if (handler != null) handler(type, message);
+			lock (logLock)
+			{
+				Console.WriteLine(prefix + message);
+				Action<LogType, string> handler = logged;
+				if (handler != null) handler(type, message);
+			}
 		}
 
 		internal static void LogException(Exception ex)

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -81,7 +82,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
 					if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
 					list.Add(f);
@@ -136,7 +137,9 @@ namespace UnityEngine
 			if (!Serializable(type)) return false;
 			if (type.Namespace == "UnityEngine" && type.IsValueType) return true;
 			if (value == null || depth > 7) { copy = null; return true; }
-			object n = Activator.CreateInstance(value.GetType(), true);
+			Type vt = value.GetType();
+			object n = vt.IsValueType || vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(vt, true) : RuntimeHelpers.GetUninitializedObject(vt);
 			CopyFields(value, n, map, depth + 1);
 			copy = n;
 			return true;

@@ -50,21 +50,10 @@ namespace UnityEngine
 				if (c.owner == this && c.methodName == methodName) c.done = true;
 		}
 
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in EngineHost.coroutines)
-				if (c.owner == this) c.done = true;
-		}
-
 		/// <summary>Calls the method of that name after delay seconds of engine time.</summary>
 		public void Invoke(string methodName, float time)
 		{
 			EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, methodName = methodName, due = Time.timeD + time, frame = Time.frame });
-		}
-
-		public void CancelInvoke()
-		{
-			EngineHost.invokes.RemoveAll(i => i.owner == this);
 		}
 	}
 

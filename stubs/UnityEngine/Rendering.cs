@@ -120,6 +120,5 @@ namespace UnityEngine
 	public class AsyncOperation
 	{
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
 	}
 }

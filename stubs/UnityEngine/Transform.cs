@@ -33,8 +33,6 @@ namespace UnityEngine
 			set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
 		/// <summary>The world scale, rotation ignored.</summary>
 		public Vector3 lossyScale
 		{
@@ -56,8 +54,6 @@ namespace UnityEngine
 			get { return rotation * Vector3.up; }
 			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
-
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		/// <summary>Setting the parent keeps the world position, rotation and (roughly) scale.</summary>
 		public Transform parent
@@ -126,8 +122,14 @@ namespace UnityEngine
 		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if ((object)m_Parent != null) p = m_Parent.InverseTransformPoint(p);
-			p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
-			return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
+			p.x -= m_LocalPosition.x;
+			p.y -= m_LocalPosition.y;
+			p.z -= m_LocalPosition.z;
+			Quaternion r = m_LocalRotation;
+			if (r.x != 0 || r.y != 0 || r.z != 0) p = Quaternion.Inverse(r) * p;
+			Vector3 s = m_LocalScale;
+			if (s.x != 1 || s.y != 1 || s.z != 1) p = new Vector3(Div(p.x, s.x), Div(p.y, s.y), Div(p.z, s.z));
+			return p;
 		}
 	}
 }

@@ -54,7 +54,7 @@ namespace Runner
 				{
 					if(t.phase == TouchPhase.Began && UIManager.Instance.layers.Exists(l => l.layerName == "HUD" && l.isDisplayed))
 					{
-						Play(LevelManager.Instance.level);
+						StartCoroutine(Play(LevelManager.Instance.level));
 						break;
 					}
 				}
@@ -70,11 +70,13 @@ namespace Runner
 
 		/// <summary>
 		/// Builds the level afresh (a pending menu level and the chosen difficulty apply) and runs
-		/// the character on it.
+		/// the character on it. The old level is cleared a frame before, since lanes built in the
+		/// frame their predecessor is destroyed would still find the old lanes.
 		/// </summary>
-		void Play(LevelManager.ELevel level)
+		IEnumerator Play(LevelManager.ELevel level)
 		{
 			state = EGameplayState.running;
+			yield return StartCoroutine(LevelManager.Instance.ClearLevelEnum());
 			LevelManager.Instance.Create(level, true);
 			ResetSpeed();
 			distanceTraveled = 0f;
@@ -176,7 +178,7 @@ namespace Runner
 			}
 			FindObjectOfType<Checkpoint>().UndoDisable();
 			UIManager.Instance.Display("HUD", UIManager.EUITransitionMode.hideAll);
-			Play(LevelManager.Instance.level + 1);
+			StartCoroutine(Play(LevelManager.Instance.level + 1));
 		}
 
 		/// <summary>
@@ -184,12 +186,11 @@ namespace Runner
 		/// </summary>
 		public IEnumerator Retry()
 		{
-			yield return StartCoroutine(LevelManager.Instance.ClearLevelEnum());
 			if(PauseButton.isPaused)
 				FindObjectOfType<PauseButton>().Resume();
 			GameTime.Instance.timeScale = 1f;
 			UIManager.Instance.Display("HUD", UIManager.EUITransitionMode.hideAll);
-			Play(LevelManager.Instance.level);
+			yield return StartCoroutine(Play(LevelManager.Instance.level));
 		}
 
 		public void CharacterKilled()
