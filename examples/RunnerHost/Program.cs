@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -45,7 +46,8 @@ namespace RunnerHost
 
 			SceneBuilder.BuildLoading();
 			// The backend answers on other threads, so the loading frames give them real time too.
-			for (int frame = 0; frame < 3000 && !PatternsData.Instance.isFetched; frame++)
+			Stopwatch waited = Stopwatch.StartNew();
+			while (!PatternsData.Instance.isFetched && waited.Elapsed.TotalSeconds < 60)
 			{
 				host.Step();
 				Thread.Sleep(1);

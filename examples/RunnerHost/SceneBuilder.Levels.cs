@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SmoothMoves;
 using Runner;
 using Runner.Lanes;
 using Runner.Obstacles;
@@ -15,6 +14,7 @@ namespace RunnerHost
 		/// <summary>Shared decoration and obstacle prefabs, by the names the patterns use.</summary>
 		static List<SpawnObject> decorations;
 		static List<SpawnObject> obstacles;
+		static GameObject starVisual;
 
 		static void BuildPools(GameObject root)
 		{
@@ -65,6 +65,7 @@ namespace RunnerHost
 				Spawn("Car", Car()),
 				Spawn("Cone", Decoration("Cone", C(1f, 0.5f, 0f), false)),
 				Spawn("Star", StarPickup()),
+				Spawn("HighStar", HighStarPickup()),
 				Spawn("Prop", PropPickup()) };
 
 			GameObject go = New("LevelManager", root);
@@ -79,8 +80,8 @@ namespace RunnerHost
 				data.obstaclesPrefab = ObstaclesPrefab(l);
 				data.tilesPrefab = TilesPrefab(l);
 				data.lanesPrefab = LanesPrefab(l);
-				data.generationSettings.Add(Settings(20, 40, 0.8f + 0.05f * n, 1.4f + 0.05f * n, 100f + 10f * n, 60, 90, 10, 0.01f));
-				data.generationSettings.Add(Settings(12, 30, 1f + 0.05f * n, 1.8f + 0.05f * n, 150f + 10f * n, 80, 120, 6, 0.02f));
+				data.generationSettings.Add(Settings(20, 40, 0.8f + 0.05f * n, 1.4f + 0.05f * n, 100f + 10f * n, 60, 90, 20, 0.01f));
+				data.generationSettings.Add(Settings(12, 30, 1f + 0.05f * n, 1.8f + 0.05f * n, 150f + 10f * n, 80, 120, 15, 0.02f));
 				levels.Add(data);
 			}
 			manager.availableLevels = levels.ToArray();
@@ -119,8 +120,8 @@ namespace RunnerHost
 		}
 
 		/// <summary>
-		/// The obstacle objects by name; the patterns come from the fetched data. The first level
-		/// starts a new player with the hurdles.
+		/// The obstacle objects by name; the patterns come from the fetched data. Each level opens
+		/// with props in the middle lane, then the star grab that is due.
 		/// </summary>
 		static GameObject ObstaclesPrefab(LevelManager.ELevel level)
 		{
@@ -128,12 +129,7 @@ namespace RunnerHost
 			ObstaclePatterns patterns = prefab.AddComponent<ObstaclePatterns>();
 			Set(patterns, "objects", new List<SpawnObject>(obstacles));
 			patterns.patternOrder = new PatternOrder();
-			if (level == LevelManager.ELevel.suburbs)
-			{
-				patterns.patternOrder.patternNames.Add("Hurdles3");
-				patterns.patternOrder.doOnceID = "firstHurdles";
-				patterns.patternOrder.setOnDone = true;
-			}
+			patterns.patternOrder.patternNames.Add("Props3");
 			return prefab;
 		}
 
@@ -238,6 +234,7 @@ namespace RunnerHost
 			Set(lanes, "laneGap", 1.5f);
 			Set(lanes, "decoMaxPerRow", 3);
 			Set(lanes, "path", path);
+			// Lanes shift after 30 rows; a new player's first run waits 80.
 			SplineLanes.IntWithSave minRows = new SplineLanes.IntWithSave();
 			Set(minRows, "defaultValue", 30);
 			SplineLanes.IntWithSave.IntKey firstRun = new SplineLanes.IntWithSave.IntKey();
@@ -251,14 +248,9 @@ namespace RunnerHost
 			lanes.lanesSetups.Add(RoadLane(0, false));
 			lanes.lanesSetups.Add(RoadLane(1, true));
 			lanes.lanesSetups.Add(GrassLane("GrassRight", 2));
-			// From tile 150 the right lane has more road blocks, until a pattern's row list sets the road back.
-			LanePatterns.ListAt works = new LanePatterns.ListAt();
-			works.atTileNumber = 150;
-			Set(works, "listName", "roadworks");
-			lanes.lanesSetups[3].listsAtTiles.Add(works);
 
 			// The balloon's trail of stars, and the props that end it, high above the lanes.
-			lanes.highStars.nameOfObstacle = "Star";
+			lanes.highStars.nameOfObstacle = "HighStar";
 			lanes.highStars.offset = V(0f, 2.5f, 0f);
 			lanes.highProp.nameOfObstacle = "Prop";
 			lanes.highProp.offset = V(0f, 2.5f, 0f);
@@ -295,14 +287,22 @@ namespace RunnerHost
 			return lane;
 		}
 
-		/// <summary>A road lane; the outer ones sometimes get a road block, the centre one never.</summary>
+		/// <summary>
+		/// A road lane: clear at first; from tile 40 the outer ones sometimes get a road block, and
+		/// the roadworks list (set by a pattern's cone) has many.
+		/// </summary>
 		static LanePatterns RoadLane(int number, bool blocks)
 		{
-			LanePatterns lane = blocks ? Lane(number, "road", "Road", 30f, "RoadBlock", 1f) : Lane(number, "road", "Road", 1f);
-			lane.patternLists.Add(PatternList("roadworks", "RoadBlock", 3f, "Road", 1f));
+			LanePatterns lane = Lane(number, "clear", "Road", 1f);
+			lane.patternLists.Add(blocks ? PatternList("road", "Road", 60f, "RoadBlock", 1f) : PatternList("road", "Road", 1f));
+			lane.patternLists.Add(PatternList("roadworks", "RoadBlock", 1f, "Road", 1f));
 			lane.patternLists.Add(PatternList("shift", "Road", 1f));
 			lane.listDuringShift = "shift";
 			lane.refuseUndecorate = true;
+			LanePatterns.ListAt open = new LanePatterns.ListAt();
+			open.atTileNumber = 40;
+			Set(open, "listName", "road");
+			lane.listsAtTiles.Add(open);
 			return lane;
 		}
 		#endregion
@@ -410,7 +410,17 @@ namespace RunnerHost
 			plain.toColor = C(1f, 0.9f, 0f);
 			pv.visualEvents = new PickUpVisualEvent[] { doubled, plain };
 
+			starVisual = visual;
 			return Placer("Star", pickBase, visual, 0f);
+		}
+
+		/// <summary>A star of the balloon's trail: a plain pickup, gone at once when collected.</summary>
+		static GameObject HighStarPickup()
+		{
+			GameObject pickBase = EngineHost.CreatePrefab("HighStarBase");
+			Box(pickBase, Vector3.zero, V(0.8f, 0.8f, 0.8f), true, "PickUp");
+			pickBase.AddComponent<PickUp>().visualParent = pickBase.transform;
+			return Placer("HighStar", pickBase, starVisual, 0f);
 		}
 
 		/// <summary>A prop: its base plays a bone animation when collected; it fills the meter by 10.</summary>
@@ -432,7 +442,9 @@ namespace RunnerHost
 			pv.randomClip.Add(new PickUpVisual.WeightedClip(Clip("Prop2", 0.3f), 1f));
 			PickUpVisualEvent_SpriteChange change = visual.AddComponent<PickUpVisualEvent_SpriteChange>();
 			change.onEventName = "default";
-			pv.visualEvents = new PickUpVisualEvent[] { change };
+			PickUpVisualEvent doubled = visual.AddComponent<PickUpVisualEvent>();
+			doubled.onEventName = "double";
+			pv.visualEvents = new PickUpVisualEvent[] { change, doubled };
 
 			return Placer("Prop", pickBase, visual, 10f);
 		}

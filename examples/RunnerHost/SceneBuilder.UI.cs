@@ -19,11 +19,12 @@ namespace RunnerHost
 		/// </summary>
 		static void BuildUI(GameObject root)
 		{
+			// Away from the track, so that no UI collider meets the game's triggers.
 			uiRoot = New("UI", root, 0f, 100f, 0f);
 			uiManager = uiRoot.AddComponent<UIManager>();
 
-			GameObject unlock = BuildUnlockScreen();
-			BuildMainMenu(unlock.GetComponentsInChildren<UnlockDifficultyScreen>(true)[0]);
+			UnlockDifficultyScreen unlock = BuildUnlockScreen();
+			BuildMainMenu(unlock);
 			BuildHUD();
 			BuildCrashScreen();
 			BuildFade();
@@ -73,13 +74,10 @@ namespace RunnerHost
 			return sprite;
 		}
 
-		static int buttonCount;
-
 		/// <summary>A button: the toolkit's button with its collider, on the UI layer.</summary>
 		static GameObject Button(GameObject parent, string name)
 		{
-			buttonCount++;
-			GameObject go = New(name, parent, (buttonCount % 8) * 2f, (buttonCount / 8) * 0.6f, 0f);
+			GameObject go = New(name, parent);
 			go.layer = UILayer;
 			Box(go, Vector3.zero, V(1.8f, 0.5f, 0.1f), false);
 			go.AddComponent<UIButton>();
@@ -108,12 +106,11 @@ namespace RunnerHost
 			music.conditionalOut = new PlayMusicIDOnLayer.MCC[0];
 		}
 
-		static UILabel SetLabelOnClick(GameObject button, UILabel label, string text)
+		static void SetLabelOnClick(GameObject button, UILabel label, string text)
 		{
 			SetUILabelOnClick set = button.AddComponent<SetUILabelOnClick>();
 			set.label = label;
 			set.setTo = text;
-			return label;
 		}
 		#endregion
 
@@ -153,8 +150,9 @@ namespace RunnerHost
 			// The difficulty buttons: the second is enabled once unlocked.
 			UILabel difficulty = Label(menu, "ChosenDifficulty", "Normal");
 			GameObject normal = Button(menu, "Normal");
-			normal.AddComponent<DifficultyButton>().difficultyIndex = 0;
-			normal.GetComponent<DifficultyButton>().disableWhenLocked = new UIButton[0];
+			DifficultyButton normalButton = normal.AddComponent<DifficultyButton>();
+			normalButton.difficultyIndex = 0;
+			normalButton.disableWhenLocked = new UIButton[0];
 			SetLabelOnClick(normal, difficulty, "Normal");
 			GameObject hard = Button(menu, "Hard");
 			DifficultyButton hardButton = hard.AddComponent<DifficultyButton>();
@@ -184,7 +182,8 @@ namespace RunnerHost
 			hud = layer.AddComponent<UIMenuElement>();
 			// Saves the last run's stars and starts counting afresh whenever a run shows the HUD.
 			layer.AddComponent<SaveStarsOnEnable>().accumulate = false;
-			Label(panel, "Stars", "0");
+			// The star count shows at once, without a transition of its own.
+			Label(panel, "Stars", "0").gameObject.AddComponent<uiElementTransition>();
 			propMeter = Slider(panel, "PropMeter", 0f);
 			UISlider progress = Slider(panel, "LevelProgress", 0f);
 			progress.gameObject.AddComponent<LevelProgressBar>().slider = progress;
@@ -276,7 +275,7 @@ namespace RunnerHost
 		}
 
 		/// <summary>The unlock shown from the main menu: which difficulty was unlocked.</summary>
-		static GameObject BuildUnlockScreen()
+		static UnlockDifficultyScreen BuildUnlockScreen()
 		{
 			GameObject panel = Layer("UnlockScreen", 0);
 			UnlockDifficultyScreen screen = New("Unlocks", panel).AddComponent<UnlockDifficultyScreen>();
@@ -288,7 +287,7 @@ namespace RunnerHost
 			Sprite(hard.myObject, "badge", Color.red);
 			screen.unlocks = new UnlockDifficultyScreen.UnlockInfo[] { hard };
 			LayerButton(panel, "UnlockOk", "MainMenu");
-			return panel.transform.parent.gameObject;
+			return screen;
 		}
 
 		static void BuildPauseMenu()

@@ -76,7 +76,11 @@ namespace Runner
 		IEnumerator Play(LevelManager.ELevel level)
 		{
 			state = EGameplayState.running;
+			// The character holds still while there are no lanes.
+			CharacterManager.Instance.allowInput = false;
 			yield return StartCoroutine(LevelManager.Instance.ClearLevelEnum());
+			// Its Destroy takes effect at the end of the frame, so the old lanes are gone only from the next one.
+			yield return null;
 			LevelManager.Instance.Create(level, true);
 			ResetSpeed();
 			distanceTraveled = 0f;
