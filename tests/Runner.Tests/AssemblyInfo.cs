@@ -1,0 +1,2 @@
+// The engine stand-in is static: one game at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

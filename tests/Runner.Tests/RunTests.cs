@@ -1,0 +1,161 @@
+using UnityEngine;
+using Xunit;
+using Runner.Lanes;
+
+namespace Runner.Tests
+{
+	/// <summary>The run itself: its start, the moves, the pickups, the crash and the retry.</summary>
+	public class RunTests
+	{
+		[Fact]
+		public void Start_FetchesThePatternsThenShowsTheMainMenu()
+		{
+			using (Game g = new Game())
+			{
+				Assert.True(PatternsData.Instance.isFetched);
+				Assert.NotEmpty(PatternsData.Instance.GetPatternsForLevel(LevelManager.ELevel.suburbs, 0));
+				g.Run("wait 0.5");
+				Assert.True(Game.Shown("MainMenu"));
+				Assert.Equal(EGameplayState.intro, Game.Gameplay.state);
+			}
+		}
+
+		[Fact]
+		public void PlayThenTouch_BuildsTheTrackAndRunsEverFaster()
+		{
+			using (Game g = new Game())
+			{
+				g.Run("wait 0.5", "click Play", "wait 0.5");
+				Assert.Equal(EGameplayState.intro, Game.Gameplay.state);
+
+				g.Run("tap 640 360", "wait 0.5");
+				Assert.Equal(EGameplayState.running, Game.Gameplay.state);
+				Assert.Equal(CharacterManager.ECharacterState.running, Game.Character.myState);
+				Assert.NotNull(SplineLanes.Instance.TileForLanePoint(0, 0.05f));
+				int tile = SplineLanes.Instance.GetActiveTileNumber();
+				float speed = GameplayController.speed;
+				float distance = Game.Gameplay.distanceTraveled;
+
+				g.Run("wait 2");
+				Assert.True(SplineLanes.Instance.GetActiveTileNumber() > tile);
+				Assert.True(GameplayController.speed > speed);
+				Assert.True(Game.Gameplay.distanceTraveled > distance);
+			}
+		}
+
+		[Fact]
+		public void Keys_ChangeLaneBumpAtTheEdgeJumpAndSlide()
+		{
+			using (Game g = new Game())
+			{
+				g.StartRun();
+				g.Run("key LeftArrow");
+				Assert.Contains("lane=-1", g.Status());
+				g.Run("wait 0.3", "key RightArrow", "wait 0.3", "key RightArrow", "wait 0.3");
+				Assert.Contains("lane=1", g.Status());
+
+				// Beside the right lane is grass: the move is refused with a bump.
+				g.Run("key RightArrow");
+				Assert.Contains("lane=1", g.Status());
+				Assert.True(GameObject.Find("Visuals").GetComponent<Animation>().IsPlaying("anim_BumpRight"));
+
+				g.Run("wait 0.3", "key UpArrow", "wait 0.1");
+				Assert.Equal(CharacterManager.ECharacterState.jumpingUp, Game.Character.myState);
+				Assert.True(GameObject.Find("Anchor").transform.localPosition.y > 0.1f);
+				Assert.True(g.Until(() => Game.Character.myState == CharacterManager.ECharacterState.running, 3f));
+
+				g.Run("key DownArrow");
+				Assert.Equal(CharacterManager.ECharacterState.sliding, Game.Character.myState);
+				Assert.False(GameObject.Find("Top").GetComponent<Collider>().enabled);
+			}
+		}
+
+		[Fact]
+		public void Swipes_OnTheTouchPadMoveAndJump()
+		{
+			using (Game g = new Game())
+			{
+				g.StartRun();
+				g.Run("swipe 640 360 400 360");
+				Assert.Contains("lane=-1", g.Status());
+				g.Run("wait 0.3", "swipe 640 360 880 360");
+				Assert.Contains("lane=0", g.Status());
+				g.Run("wait 0.3", "swipe 640 360 640 560");
+				Assert.Equal(CharacterManager.ECharacterState.jumpingUp, Game.Character.myState);
+			}
+		}
+
+		[Fact]
+		public void Pickups_StarsCountDoubleDuringTheSpecialAndPropsFillTheMeter()
+		{
+			using (Game g = new Game())
+			{
+				g.StartRun();
+				g.Run("key S");
+				Assert.Equal(2, Game.Gameplay.starMultiplier);
+				int gains = 0;
+				for (int i = 0; i < 500 && SpecialsManager.Instance.activeSpecial == SpecialsManager.ESpecial.doubleStars; i++)
+				{
+					int before = Game.Gameplay.stars;
+					g.host.Step();
+					if (Game.Gameplay.stars != before)
+					{
+						Assert.Equal(before + 2, Game.Gameplay.stars);
+						gains++;
+					}
+				}
+				Assert.True(gains > 0);
+
+				Assert.True(g.Until(() => Propometer.Instance.currentPercent > 0f, 20f));
+				Assert.Equal(Propometer.Instance.currentPercent, GameObject.Find("PropMeter").GetComponent<UISlider>().value);
+				Assert.Equal("" + Game.Gameplay.stars, GameObject.Find("Stars").GetComponent<UILabel>().text);
+			}
+		}
+
+		[Fact]
+		public void Crash_ShowsTheCrashScreenAfterAWait_ButNotWhileInvincible()
+		{
+			using (Game g = new Game())
+			{
+				g.StartRun();
+				Assert.True(g.Until(() => Game.Gameplay.state == EGameplayState.crashed, 30f));
+				Assert.Equal(CharacterManager.ECharacterState.crashed, Game.Character.myState);
+				g.Run("wait 1");
+				Assert.False(Game.Shown("CrashScreen"));
+				g.Run("wait 1");
+				Assert.True(Game.Shown("CrashScreen"));
+				Assert.Contains("music=Music_Crash", g.Status());
+			}
+			using (Game g = new Game())
+			{
+				g.StartRun();
+				g.Run("click Invincible");
+				Assert.False(g.Until(() => Game.Gameplay.state == EGameplayState.crashed, 30f));
+			}
+		}
+
+		[Fact]
+		public void Retry_RunsTheSameLevelAfresh()
+		{
+			using (Game g = new Game())
+			{
+				g.Run("wait 0.5", "click park");
+				g.StartRun();
+				Assert.True(g.Until(() => Game.Shown("CrashScreen"), 30f));
+				Assert.True(Propometer.Instance.currentPercent > 0f);
+				int tile = SplineLanes.Instance.GetActiveTileNumber();
+
+				g.Run("click Retry");
+				Assert.True(g.Until(() => Game.Character.myState == CharacterManager.ECharacterState.running, 3f));
+				Assert.Equal(EGameplayState.running, Game.Gameplay.state);
+				Assert.Equal(LevelManager.ELevel.park, LevelManager.Instance.level);
+				Assert.Equal(0f, Propometer.Instance.currentPercent);
+				Assert.True(Game.Gameplay.distanceTraveled < 0.1f);
+				Assert.True(SplineLanes.Instance.GetActiveTileNumber() < tile);
+				g.Run("wait 1");
+				Assert.True(Game.Shown("HUD"));
+				Assert.True(Game.Gameplay.distanceTraveled > 0.5f);
+			}
+		}
+	}
+}
