@@ -143,7 +143,6 @@ namespace RunnerHost
 			GroundPatterns ground = prefab.AddComponent<GroundPatterns>();
 			Material road = new Material("Road_" + level);
 			Material block = new Material("RoadBlock_" + level);
-			Material grass = new Material("Grass_" + level);
 			Material fence = new Material("Fence_" + level);
 
 			GroundTilePattern roadPattern = Pattern("Road", ETileTags.runable, Tile(road, "road"));
@@ -159,8 +158,9 @@ namespace RunnerHost
 
 			ground.patterns.Add(roadPattern);
 			ground.patterns.Add(blockPattern);
-			ground.patterns.Add(Grass("GrassLeft", grass, fence, -1f));
-			ground.patterns.Add(Grass("GrassRight", grass, fence, 1f));
+			// Each side its own ground, both with the same fence: their walls share one mesh.
+			ground.patterns.Add(Grass("GrassLeft", new Material("GrassLeft_" + level), fence, -1f));
+			ground.patterns.Add(Grass("GrassRight", new Material("GrassRight_" + level), fence, 1f));
 			return prefab;
 		}
 

@@ -34,6 +34,13 @@ namespace Runner.Tests
 				Assert.Equal(SpecialsManager.ESpecial.specialSuit, SpecialsManager.Instance.activeSpecial);
 				Assert.Equal("2", Label("SuitCount"));
 				Assert.True(Game.Character.isInvincible);
+
+				// The octopus shoes end like every other special: none is active afterwards.
+				Assert.True(g.Until(() => SpecialsManager.Instance.activeSpecial == SpecialsManager.ESpecial.none, 15f));
+				g.Run("wait 2.5", "click Octopus");
+				Assert.Equal(SpecialsManager.ESpecial.octopus, SpecialsManager.Instance.activeSpecial);
+				Assert.True(g.Until(() => !SpecialsManager.Instance.isActive, 15f));
+				Assert.Contains("special=none", g.Status());
 			}
 		}
 

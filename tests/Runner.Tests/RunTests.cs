@@ -40,6 +40,12 @@ namespace Runner.Tests
 				Assert.True(SplineLanes.Instance.GetActiveTileNumber() > tile);
 				Assert.True(GameplayController.speed > speed);
 				Assert.True(Game.Gameplay.distanceTraveled > distance);
+
+				// The raised walls of many tiles share one mesh, each batch's triangles on its own vertices.
+				MeshFromData walls = Object.FindObjectOfType<MeshFromData>();
+				Mesh mesh = walls.GetComponent<MeshFilter>().mesh;
+				Assert.True(mesh.vertices.Length > 8);
+				Assert.Equal(mesh.vertices.Length, new System.Collections.Generic.HashSet<int>(mesh.triangles).Count);
 			}
 		}
 
@@ -135,6 +141,22 @@ namespace Runner.Tests
 		}
 
 		[Fact]
+		public void ObstacleRays_SweepOnlyTheLastFramesMove()
+		{
+			EngineHost.Reset();
+			ObjectRays.RayTransform point = new ObjectRays.RayTransform();
+			point.tran = new GameObject("Front").transform;
+			point.GetRay();
+			point.tran.position = new Vector3(0f, 0f, -1f);
+			point.GetRay();
+			point.tran.position = new Vector3(0f, 0f, -1.5f);
+			Ray ray = point.GetRay();
+			// From last frame's position, so a car that has passed the player casts no ray back through it.
+			Assert.Equal(-1f, ray.origin.z, 3);
+			Assert.Equal(0.5f, point.distance, 3);
+		}
+
+		[Fact]
 		public void Retry_RunsTheSameLevelAfresh()
 		{
 			using (Game g = new Game())
@@ -146,6 +168,7 @@ namespace Runner.Tests
 				int tile = SplineLanes.Instance.GetActiveTileNumber();
 
 				g.Run("click Retry");
+				float retried = Time.time;
 				Assert.True(g.Until(() => Game.Character.myState == CharacterManager.ECharacterState.running, 3f));
 				Assert.Equal(EGameplayState.running, Game.Gameplay.state);
 				Assert.Equal(LevelManager.ELevel.park, LevelManager.Instance.level);
@@ -155,6 +178,10 @@ namespace Runner.Tests
 				g.Run("wait 1");
 				Assert.True(Game.Shown("HUD"));
 				Assert.True(Game.Gameplay.distanceTraveled > 0.5f);
+
+				// The level's time saved at its checkpoint counts from the retry only.
+				g.Run("click FillProps");
+				Assert.InRange(PlayerPrefs.GetFloat("park_completeTime"), 0.5f, Time.time - retried);
 			}
 		}
 	}
