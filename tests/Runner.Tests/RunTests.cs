@@ -167,16 +167,22 @@ namespace Runner.Tests
 				Assert.True(Propometer.Instance.currentPercent > 0f);
 				int tile = SplineLanes.Instance.GetActiveTileNumber();
 
-				g.Run("click Retry");
+				int stars = Game.Gameplay.stars;
+				Assert.True(stars > 0);
+
+				g.Run("wait 1", "click Retry");
 				float retried = Time.time;
 				Assert.True(g.Until(() => Game.Character.myState == CharacterManager.ECharacterState.running, 3f));
 				Assert.Equal(EGameplayState.running, Game.Gameplay.state);
 				Assert.Equal(LevelManager.ELevel.park, LevelManager.Instance.level);
 				Assert.Equal(0f, Propometer.Instance.currentPercent);
 				Assert.True(Game.Gameplay.distanceTraveled < 0.1f);
+				Assert.Equal(0, Game.Gameplay.stars);
 				Assert.True(SplineLanes.Instance.GetActiveTileNumber() < tile);
 				g.Run("wait 1");
 				Assert.True(Game.Shown("HUD"));
+				// The retry button and the HUD each save the stars, each star once.
+				Assert.Equal(stars, PlayerPrefs.GetInt("RunnerStars"));
 				Assert.True(Game.Gameplay.distanceTraveled > 0.5f);
 
 				// The level's time saved at its checkpoint counts from the retry only.
