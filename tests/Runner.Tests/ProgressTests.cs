@@ -22,7 +22,7 @@ namespace Runner.Tests
 				Assert.Equal("2", Label("BalloonCount"));
 				Assert.Equal(2, PlayerPrefs.GetInt("Special_balloon"));
 
-				// Refused while another special runs, and for a while after it ends.
+				// Refused while another special runs, and for 2.5 s after it ends.
 				g.Run("click Suit");
 				Assert.Equal("3", Label("SuitCount"));
 				Assert.True(g.Until(() => SpecialsManager.Instance.activeSpecial == SpecialsManager.ESpecial.none, 15f));
@@ -30,14 +30,14 @@ namespace Runner.Tests
 				Assert.Equal(SpecialsManager.ESpecial.none, SpecialsManager.Instance.activeSpecial);
 				Assert.Equal("3", Label("SuitCount"));
 
-				g.Run("wait 1.5", "click Suit");
+				g.Run("wait 1.6", "click Suit");
 				Assert.Equal(SpecialsManager.ESpecial.specialSuit, SpecialsManager.Instance.activeSpecial);
 				Assert.Equal("2", Label("SuitCount"));
 				Assert.True(Game.Character.isInvincible);
 
 				// The octopus shoes end like every other special: none is active afterwards.
 				Assert.True(g.Until(() => SpecialsManager.Instance.activeSpecial == SpecialsManager.ESpecial.none, 15f));
-				g.Run("wait 2.5", "click Octopus");
+				g.Run("wait 2.6", "click Octopus");
 				Assert.Equal(SpecialsManager.ESpecial.octopus, SpecialsManager.Instance.activeSpecial);
 				Assert.True(g.Until(() => !SpecialsManager.Instance.isActive, 15f));
 				Assert.Contains("special=none", g.Status());

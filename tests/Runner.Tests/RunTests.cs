@@ -84,8 +84,11 @@ namespace Runner.Tests
 				g.StartRun();
 				g.Run("swipe 640 360 400 360");
 				Assert.Contains("lane=-1", g.Status());
-				g.Run("wait 0.3", "swipe 640 360 880 360");
+				g.Run("wait 0.3", "swipe 400 360 640 360");
 				Assert.Contains("lane=0", g.Status());
+				// Typed right after it, a swipe from where the last one ended is a new touch.
+				g.Run("swipe 640 360 400 360");
+				Assert.Contains("lane=-1", g.Status());
 				g.Run("wait 0.3", "swipe 640 360 640 560");
 				Assert.Equal(CharacterManager.ECharacterState.jumpingUp, Game.Character.myState);
 			}
