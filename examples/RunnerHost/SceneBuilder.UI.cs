@@ -270,7 +270,7 @@ namespace RunnerHost
 			Label(panel, "EndTitle", "The End");
 			ToShowTimeLabel time = New("EndTime", panel).AddComponent<ToShowTimeLabel>();
 			time.fullTextLabel = Label(panel, "EndTimeText", string.Empty);
-			LayerButton(panel, "BackToMenu", "MainMenu");
+			LayerButton(panel, "BackToMenu", "MainMenu").AddComponent<LoadGameOnClick>();
 			Button(panel, "Share").AddComponent<URLOnClick>();
 		}
 

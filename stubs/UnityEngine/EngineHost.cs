@@ -64,9 +64,7 @@ namespace UnityEngine
 		{
 			// The old scene is unloaded first (OnDisable, OnDestroy), so nothing keeps handing out its objects.
 			destroyQueue.Clear();
-			foreach (GameObject go in objects)
-				if ((object)go.transform.parent == null) destroyQueue.Add(go);
-			ProcessDestroys();
+			UnloadScene(true);
 			objects.Clear();
 			components.Clear();
 			behaviours.Clear();
@@ -83,6 +81,17 @@ namespace UnityEngine
 			Screen.height = 720;
 			PlayerPrefs.Reset();
 			Application.persistentDataPath = null;
+		}
+
+		/// <summary>
+		/// A scene load's unloading, done at once (OnDisable, OnDestroy): every root object but those
+		/// kept by DontDestroyOnLoad, unless all go.
+		/// </summary>
+		public static void UnloadScene(bool all)
+		{
+			foreach (GameObject go in objects)
+				if ((object)go.transform.parent == null && (all || !go.keptOnLoad)) destroyQueue.Add(go);
+			ProcessDestroys();
 		}
 
 		/// <summary>A GameObject kept out of the scene: no messages, not found; Instantiate copies it into the scene.</summary>

@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool prefabRoot;
+		internal bool keptOnLoad;
 		bool m_Active = true;
 		Transform m_Transform;
 

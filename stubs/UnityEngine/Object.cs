@@ -39,7 +39,13 @@ namespace UnityEngine
 			if ((object)obj != null) EngineHost.destroyQueue.Add(obj);
 		}
 
-		public static void DontDestroyOnLoad(Object target) { }
+		/// <summary>Marks the object to be kept by EngineHost.UnloadScene, which keeps root objects only, as the engine does.</summary>
+		public static void DontDestroyOnLoad(Object target)
+		{
+			Component c = target as Component;
+			GameObject go = (object)c != null ? c.gameObject : target as GameObject;
+			if ((object)go != null) go.keptOnLoad = true;
+		}
 
 		public static Object Instantiate(Object original)
 		{

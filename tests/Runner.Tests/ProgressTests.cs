@@ -78,8 +78,10 @@ namespace Runner.Tests
 			using (Game g = new Game())
 			{
 				g.StartRun();
-				g.Run("wait 2", "click FillProps", "wait 0.5");
+				g.Run("key S", "wait 2", "click FillProps", "wait 0.5");
 				Assert.Equal(EGameplayState.checkpoint, Game.Gameplay.state);
+				// The end of the run ends the special too.
+				Assert.Contains("special=none", g.Status());
 				Assert.True(Game.Shown("CheckpointScreen"));
 				Assert.InRange(PlayerPrefs.GetFloat("suburbs_completeTime"), 2f, 4f);
 
@@ -115,6 +117,10 @@ namespace Runner.Tests
 				g.Run("click BackToMenu");
 				Assert.True(g.Until(() => Game.Shown("UnlockScreen"), 2f));
 				Assert.Equal("Hard difficulty unlocked!", Label("UnlockText"));
+				// The way back loads the game scene afresh, so a new run starts, on the unlocked difficulty.
+				g.Run("click UnlockOk", "wait 0.5", "click Hard");
+				g.StartRun();
+				Assert.Contains("difficulty=1 state=running", g.Status());
 
 				// The unlock is shown once; a new session offers the choice.
 				g.Restart();
@@ -141,6 +147,8 @@ namespace Runner.Tests
 				Assert.True(GameObject.Find("Scenery_urbanTraffic").activeInHierarchy);
 				Assert.Null(GameObject.Find("Scenery_suburbs"));
 				Assert.NotNull(GameObject.Find("Lanes_urbanTraffic(Clone)"));
+				// The HUD, shown before the run built the level, shows that level's progress.
+				Assert.Equal(0.61f, GameObject.Find("LevelProgress").GetComponent<UISlider>().value, 3);
 			}
 		}
 	}

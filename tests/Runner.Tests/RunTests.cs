@@ -14,6 +14,8 @@ namespace Runner.Tests
 			{
 				Assert.True(PatternsData.Instance.isFetched);
 				Assert.NotEmpty(PatternsData.Instance.GetPatternsForLevel(LevelManager.ELevel.suburbs, 0));
+				// The seed has a row for Normal beside the one for Hard: Normal keeps the base values.
+				Assert.Equal(40f, PatternsData.Instance.GetPatternsForLevel(LevelManager.ELevel.suburbs, 0).Find(p => p.name == "Walls3").minimumDistance);
 				g.Run("wait 0.5");
 				Assert.True(Game.Shown("MainMenu"));
 				Assert.Equal(EGameplayState.intro, Game.Gameplay.state);

@@ -82,6 +82,15 @@ namespace Runner
 			// Its Destroy takes effect at the end of the frame, so the old lanes are gone only from the next one.
 			yield return null;
 			LevelManager.Instance.Create(level, true);
+			// The HUD was shown before the level was set: its level bar reads the level again.
+			if(hud != null)
+			{
+				foreach(LevelProgressBar bar in hud.GetComponentsInChildren<LevelProgressBar>())
+				{
+					bar.enabled = false;
+					bar.enabled = true;
+				}
+			}
 			ResetSpeed();
 			distanceTraveled = 0f;
 			if(Propometer.Instance != null)
@@ -153,6 +162,7 @@ namespace Runner
 			if(state != EGameplayState.running)
 				return;
 			state = EGameplayState.checkpoint;
+			SpecialsManager.Instance.End();
 
 			CharacterManager.Instance.SwitchToCutscene();
 			CharacterManager.Instance.CheckpointHit();
@@ -200,6 +210,7 @@ namespace Runner
 		public void CharacterKilled()
 		{
 			state = EGameplayState.crashed;
+			SpecialsManager.Instance.End();
 			LevelManager.Instance.PauseTime();
 		}
 	}
