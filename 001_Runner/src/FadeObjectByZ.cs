@@ -45,8 +45,13 @@ public class FadeObjectByZ : MonoBehaviour
 
 	public void TempSettings(float _belowZ, float _overDistance)
 	{
-		baseBelowZ = belowZ;
-		baseOverDistance = overDistance;
+		// Once the first enable has captured the inspector values they stay the base, so a call
+		// while another temporary setting is active or blending does not make it the base.
+		if(!init)
+		{
+			baseBelowZ = belowZ;
+			baseOverDistance = overDistance;
+		}
 		StartCoroutine(TempSettingsSet(_belowZ, _overDistance));
 	}
 

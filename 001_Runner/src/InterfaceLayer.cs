@@ -41,10 +41,9 @@ public class InterfaceLayer : MonoBehaviour {
 		if (_isDisplayed)
 			return;
 		
-        // The message goes out before activation, so receivers on this object that are still
-        // inactive do not get it.
-        gameObject.SendMessage("OnLayerEnter", SendMessageOptions.DontRequireReceiver);
+        // The message goes out after activation, so receivers on a layer that was hidden get it.
 		gameObject.SetActive(true);
+        gameObject.SendMessage("OnLayerEnter", SendMessageOptions.DontRequireReceiver);
 		StartCoroutine(Showing());
 		
 		_isDisplayed = true;

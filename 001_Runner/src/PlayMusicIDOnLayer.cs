@@ -5,7 +5,8 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 	InterfaceLayer layer;
 	/// <summary>
 	/// Subscribes on enable and unsubscribes on disable, so a disabled component reacts to nothing
-	/// and handlers are never added twice.
+	/// and handlers are never added twice. Hide stays subscribed while the layer itself deactivates
+	/// this object, since the layer raises onHideComplete only after deactivating it.
 	/// </summary>
 	void OnEnable () {
 		layer = GetComponent<InterfaceLayer>();
@@ -13,6 +14,7 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 			return;
 		}
 		layer.onShowComplete += Show;
+		layer.onHideComplete -= Hide;
 		layer.onHideComplete += Hide;
 	}
 	
@@ -21,7 +23,9 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 			return;
 		}
 		layer.onShowComplete -= Show;
-		layer.onHideComplete -= Hide;
+		if(gameObject.activeSelf){
+			layer.onHideComplete -= Hide;
+		}
 	}
 	
 	public string whenIn;

@@ -39,8 +39,7 @@ public class UISpriteColorIfLabelText : MonoBehaviour {
                 return;
         }
 		
-		// With no match yet, a non-matching text leaves the sprite colour as it is and does not
-		// apply defaultColor.
+		// With no match yet, a non-matching text applies defaultColor.
 		if (isSetAt == null)
 		{
 			foreach(LabelColor tc in setables)
@@ -53,6 +52,10 @@ public class UISpriteColorIfLabelText : MonoBehaviour {
 				}
 			}
 			
+			if (isSetAt == null)
+			{
+				sprite.color = defaultColor;
+			}
 		}
 		else
 		{

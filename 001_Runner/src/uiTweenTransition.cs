@@ -128,9 +128,7 @@ public class uiTweenTransition : uiElementTransition
 			while (!done)
             {
 				counter++;
-				// Here the inactive check uses "==", so it runs only on the tenth frame rather
-				// than from then on.
-				if (counter == 10 && !gameObject.activeInHierarchy)
+				if (counter >= 10 && !gameObject.activeInHierarchy)
 					break;
 				
 				if (target.completionValue > 0.95f)

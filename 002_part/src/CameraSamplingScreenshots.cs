@@ -70,7 +70,7 @@ public class CameraSamplingScreenshots : MonoBehaviour
                 cam.fieldOfView = f;
 
                 string fname = prefix
-                               + "_localPos[ " + t.localPosition
+                               + "_localPos[ " + t.localPosition.ToString( "F3" )
                                + " ]_fov[ " + f + " ].png";
 
                 Application.CaptureScreenshot( fname, 1 );

@@ -58,9 +58,11 @@ public class WeightedGameObjectCollection
         // Roulette pick over the entries that pass the predicate. The predicate is called twice
         // per entry and must give the same answer both times. Weights 1 and 3 with a roll of 2.5
         // pick the second. Zero-weight entries are never picked, and the result is null when
-        // nothing matches.
+        // nothing matches. The range includes its maximum: a roll equal to the total picks the
+        // last weighted entry.
         float randomValue = Random.Range( 0, totalWeight );
         totalWeight = 0;
+        GameObject lastWeighted = null;
 
         foreach( var v in collection )
         {
@@ -70,8 +72,10 @@ public class WeightedGameObjectCollection
             totalWeight += v.weight;
             if( totalWeight > randomValue )
                 return v.prefab;
+            if( v.weight > 0 )
+                lastWeighted = v.prefab;
         }
 
-        return null;
+        return lastWeighted;
     }
 }

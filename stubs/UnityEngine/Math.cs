@@ -91,6 +91,11 @@ namespace UnityEngine
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 		}
+
+		public string ToString(string format)
+		{
+			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")";
+		}
 	}
 
 	public struct Quaternion

@@ -6,7 +6,10 @@ using Xunit;
 
 namespace Runner.Tests
 {
-	/// <summary>SplineLanes' lane rules: numbering around zero, lane positions, the tag of the tile under a point.</summary>
+	/// <summary>
+	/// SplineLanes' lane rules: numbering around zero, lane positions, the tag of the tile under a
+	/// point; the obstacle patterns' rows and the lists they are picked from.
+	/// </summary>
 	public class LaneRuleTests
 	{
 		static SplineLanes NewLanes()
@@ -94,6 +97,43 @@ namespace Runner.Tests
 				EngineHost.logged -= count;
 			}
 			Assert.Null(new LanePatterns().GetPatternName());
+		}
+
+		[Fact]
+		public void RowLaneList_IsThePulledRowsList_UpToTheLastRow()
+		{
+			ObstaclePattern pattern = new ObstaclePattern();
+			pattern.lanes.Add(new ObstaclePattern.ObstacleLane());
+			pattern.lanes[0].data.Add(new ObstaclePattern.ObstacleData { rowLaneListSetTo = "first" });
+			pattern.lanes[0].data.Add(new ObstaclePattern.ObstacleData { rowLaneListSetTo = "last" });
+			Assert.Null(pattern.PullRowLaneList());
+			pattern.Pull(0);
+			Assert.Equal("first", pattern.PullRowLaneList());
+			pattern.Pull(0);
+			Assert.Equal("last", pattern.PullRowLaneList());
+		}
+
+		[Fact]
+		public void RefreshedPatternList_HoldsOnlyTheCurrentDifficultysLayouts()
+		{
+			using (Game g = new Game())
+			{
+				g.StartRun();
+				g.Run("wait 3");
+				ObstaclePatterns patterns = ObstaclePatterns.Instance;
+				Dictionary<int, List<ObstaclePattern>> byLaneCount = Fields.Get<Dictionary<int, List<ObstaclePattern>>>(patterns, "laneSizePatterns");
+				Assert.NotEmpty(byLaneCount);
+				int stars = Fields.Get<List<ObstaclePattern>>(patterns, "starPatterns").Count;
+				Assert.True(stars > 0);
+
+				LevelManager.difficultyIndex = 1;
+				patterns.RefreshPatternList();
+				Assert.Equal(stars, Fields.Get<List<ObstaclePattern>>(patterns, "starPatterns").Count);
+				g.Run("wait 3");
+				List<ObstaclePattern> current = new List<ObstaclePattern>(Fields.Get<List<ObstaclePattern>>(patterns, "patterns"));
+				current.AddRange(Fields.Get<List<ObstaclePattern>>(patterns, "starPatterns"));
+				Assert.All(byLaneCount.Values, list => Assert.All(list, p => Assert.Contains(p, current)));
+			}
 		}
 	}
 }

@@ -7,12 +7,26 @@ namespace Runner.Tests
 	/// <summary>The UI layers and menu buttons, and the sound.</summary>
 	public class MenuTests
 	{
+		/// <summary>A receiver of the layer's enter message, as a scene's script would be.</summary>
+		class EnterCounter : MonoBehaviour
+		{
+			public int entered;
+
+			void OnLayerEnter()
+			{
+				entered++;
+			}
+		}
+
 		[Fact]
 		public void Layers_ScaleInAndOut_AndTakeNoInputMeanwhile()
 		{
 			using (Game g = new Game())
 			{
 				Assert.True(g.Until(() => Game.Shown("MainMenu"), 1f));
+				GameObject menuLayer = GameObject.Find("MainMenuLayer");
+				menuLayer.GetComponent<PlayMusicIDOnLayer>().whenOut = "Jukebox";
+				EnterCounter counter = menuLayer.AddComponent<EnterCounter>();
 				g.Run("wait 0.06");
 				Assert.True(GameObject.Find("MainMenuPanel").transform.localScale.x < 0.9f);
 				Assert.False(GameObject.Find("Options").GetComponent<Collider>().enabled);
@@ -27,10 +41,14 @@ namespace Runner.Tests
 				Assert.True(GameObject.Find("MainMenuPanel").transform.localScale.x < 0.9f);
 				g.Run("wait 0.5");
 				Assert.Null(GameObject.Find("MainMenuLayer"));
+				// The hidden layer's music plays once it has gone.
+				Assert.Equal("Music_Jukebox", Music().clip.name);
 
 				g.Run("click Back", "wait 0.5");
 				Assert.True(Game.Shown("MainMenu"));
 				Assert.Null(GameObject.Find("OptionsLayer"));
+				// The layer that was hidden hears that it is entered again.
+				Assert.Equal(1, counter.entered);
 			}
 		}
 
@@ -95,6 +113,13 @@ namespace Runner.Tests
 				g.Run("click FillProps");
 				Assert.Equal("Checkpoint_suburbs", Music().clip.name);
 				g.Run("wait 0.5", "click Continue", "wait 0.5");
+				Assert.Equal("Music_park", Music().clip.name);
+				Assert.True(Music().isPlaying);
+
+				// Stopped, the same level's music starts again when asked for.
+				MusicPlayer.Instance.PlayForID("Stop");
+				Assert.False(Music().isPlaying);
+				MusicPlayer.Instance.PlayForLevel(LevelManager.ELevel.park);
 				Assert.Equal("Music_park", Music().clip.name);
 				Assert.True(Music().isPlaying);
 			}

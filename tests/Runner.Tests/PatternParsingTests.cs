@@ -19,7 +19,9 @@ namespace Runner.Tests
   {""level"":""suburbs"",""pattern"":""Spikes"",""weight"":1,""minDistance"":10,""maxDistance"":100,""minPropValues"":0.1,""maxPropValues"":0.9},
   {""level"":""suburbs"",""pattern"":""DIF_12Spikes"",""weight"":12},
   {""level"":""suburbs"",""pattern"":""DIF_03Spikes"",""weight"":3,""minDistance"":30,""maxDistance"":300,""minPropValues"":0.3,""maxPropValues"":0.7},
-  {""level"":""suburbs"",""pattern"":""DIF_01Ghost"",""weight"":9}
+  {""level"":""suburbs"",""pattern"":""DIF_01Ghost"",""weight"":9},
+  {""level"":""suburbs"",""pattern"":""DIF_x4Spikes"",""weight"":4},
+  {""level"":""suburbs"",""pattern"":""DIF_0"",""weight"":5}
 ],
 ""Patterns"": [
   {""name"":""Spikes"",""lanes"":1,""rows"":1},
@@ -76,8 +78,18 @@ namespace Runner.Tests
 			ObstaclePattern d13 = Spikes(data, 13);
 			Assert.Equal(new[] { 1f, 10f, 100f, 0.1f, 0.9f },
 				new[] { d13.weight, d13.minimumDistance, d13.maximumDistance, d13.minimumPropValues, d13.maximumPropValues });
-			// A difficulty row whose base is missing is dropped, not made a pattern of its own.
+			// A difficulty row whose base is missing is dropped, not made a pattern of its own;
+			// so is one without a number after its prefix, and the fetch still ends.
 			Assert.Single(data.GetPatternsForLevel(LevelManager.ELevel.suburbs, 1));
+			Assert.NotEqual(4f, Spikes(data, 4).weight);
+		}
+
+		[Fact]
+		public void Patterns_OfALevelNotFetched_AreNone()
+		{
+			EngineHost.Reset();
+			PatternsData data = new GameObject("PatternsData").AddComponent<PatternsData>();
+			Assert.Empty(data.GetPatternsForLevel(LevelManager.ELevel.park, 0));
 		}
 	}
 }

@@ -17,7 +17,16 @@ namespace Runner.Tests
 			using (Game g = new Game())
 			{
 				g.StartRun();
-				g.Run("click Invincible", "click Balloon");
+				g.Run("click Invincible");
+				// Switched to the octopus and straight back, as a special cut short does, the
+				// character keeps its normal mode once the run loop has come round.
+				Game.Character.SetCharacterMode(CharacterManager.ECharacterMode.octopus);
+				Game.Character.SetCharacterMode(CharacterManager.ECharacterMode.normal);
+				g.Run("wait 1");
+				Assert.Equal("Lee", Game.Field<string>(Game.Character, "characterMode"));
+				Assert.True(Game.Character.currentBones.IsPlaying("CHAR_Lee_Run"));
+
+				g.Run("click Balloon");
 				Assert.Equal(SpecialsManager.ESpecial.balloon, SpecialsManager.Instance.activeSpecial);
 				Assert.Equal("2", Label("BalloonCount"));
 				Assert.Equal(2, PlayerPrefs.GetInt("Special_balloon"));

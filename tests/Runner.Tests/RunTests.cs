@@ -48,6 +48,9 @@ namespace Runner.Tests
 				Mesh mesh = walls.GetComponent<MeshFilter>().mesh;
 				Assert.True(mesh.vertices.Length > 8);
 				Assert.Equal(mesh.vertices.Length, new System.Collections.Generic.HashSet<int>(mesh.triangles).Count);
+				// Fewer walls on screen make the mesh smaller again: no vertices are left from earlier frames.
+				int most = 0;
+				Assert.True(g.Until(() => { most = System.Math.Max(most, mesh.vertices.Length); return mesh.vertices.Length < most; }, 20f));
 			}
 		}
 
@@ -71,10 +74,28 @@ namespace Runner.Tests
 				Assert.Equal(CharacterManager.ECharacterState.jumpingUp, Game.Character.myState);
 				Assert.True(GameObject.Find("Anchor").transform.localPosition.y > 0.1f);
 				Assert.True(g.Until(() => Game.Character.myState == CharacterManager.ECharacterState.running, 3f));
+				// Landed, the next jump is a plain one, not the double jump of the fall.
+				g.Run("wait 0.3", "key UpArrow");
+				Assert.Equal(CharacterManager.ECharacterState.jumpingUp, Game.Character.myState);
+				Assert.True(g.Until(() => Game.Character.myState == CharacterManager.ECharacterState.running, 3f));
 
 				g.Run("key DownArrow");
 				Assert.Equal(CharacterManager.ECharacterState.sliding, Game.Character.myState);
 				Assert.False(GameObject.Find("Top").GetComponent<Collider>().enabled);
+			}
+		}
+
+		[Fact]
+		public void WithoutAnIntroModel_TheRunStartsAndTheCharacterJumps()
+		{
+			using (Game g = new Game())
+			{
+				GameObject.Find("IntroModel").SetActive(false);
+				Fields.Set(Game.Character, "charIntroBones", null);
+				g.StartRun();
+				Assert.Equal(EGameplayState.running, Game.Gameplay.state);
+				g.Run("key UpArrow", "wait 0.1");
+				Assert.True(GameObject.Find("Anchor").transform.localPosition.y > 0.1f);
 			}
 		}
 
@@ -102,8 +123,11 @@ namespace Runner.Tests
 			using (Game g = new Game())
 			{
 				g.StartRun();
+				// A pickup that has no visual yet does not stop the special restyling the others.
+				new GameObject("BarePickUp").AddComponent<PickUp>();
 				g.Run("key S");
 				Assert.Equal(2, Game.Gameplay.starMultiplier);
+				Assert.Contains("double", PickUp.activeEvents);
 				int gains = 0;
 				for (int i = 0; i < 500 && SpecialsManager.Instance.activeSpecial == SpecialsManager.ESpecial.doubleStars; i++)
 				{

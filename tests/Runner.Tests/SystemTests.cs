@@ -108,10 +108,10 @@ namespace Runner.Tests
 				Assert.Equal(5, files.Length);
 				Assert.Matches(new Regex(@"^_\d+_\d+_\d+_ss\.png$"), files[0]);
 				// Each offset from the camera's place with each field of view.
-				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 2\.5, -7\.0\) \]_fov\[ 50 \]\.png$"), files[1]);
-				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 2\.5, -7\.0\) \]_fov\[ 60 \]\.png$"), files[2]);
-				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 3\.5, -8\.0\) \]_fov\[ 50 \]\.png$"), files[3]);
-				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 3\.5, -8\.0\) \]_fov\[ 60 \]\.png$"), files[4]);
+				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 2\.500, -7\.000\) \]_fov\[ 50 \]\.png$"), files[1]);
+				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 2\.500, -7\.000\) \]_fov\[ 60 \]\.png$"), files[2]);
+				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 3\.500, -8\.000\) \]_fov\[ 50 \]\.png$"), files[3]);
+				Assert.Matches(new Regex(@"^sample_localPos\[ \([-0-9.]+, 3\.500, -8\.000\) \]_fov\[ 60 \]\.png$"), files[4]);
 			}
 		}
 	}

@@ -15,9 +15,9 @@ namespace Runner
 		/// </summary>
 		void OnEnable()
 		{
+			count = PlayerData.SpecialCount(special);
 			if(countLabel != null)
 			{
-				count = PlayerData.SpecialCount(special);
 				countLabel.text = count.ToString();
 			}
 		}
@@ -39,9 +39,8 @@ namespace Runner
 			{
 				PlayerData.AddSpecialCount(special, -1);
 				count--;
-				// Throws when countLabel is unset, because the count is then never loaded and
-				// stays 0, and clicks return early.
-				countLabel.text = count.ToString();
+				if(countLabel != null)
+					countLabel.text = count.ToString();
 			}
 		}
 

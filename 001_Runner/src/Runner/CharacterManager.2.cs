@@ -358,10 +358,11 @@ namespace Runner
 				t-=nt;
 			}
 			// The one-argument CharAnim sets this flag. Any animation played during the wait
-			// cancels the switch, and the mode set by SetCharacterMode stays.
+			// cancels the switch, and the mode set by SetCharacterMode stays; so does a later mode
+			// change during the wait, whose own switch was dropped above.
 			breakSwitchAnim=false;
 			yield return new WaitForSeconds(t);
-			if(breakSwitchAnim)
+			if(breakSwitchAnim || characterMode!=toCharMode)
 			{
 				breakSwitchAnim=false;
 				isSwitching=false;
@@ -708,7 +709,8 @@ namespace Runner
 			charBones = charIntroBones;
 			//register triggers
 			charGameplayBones.RegisterUserTriggerDelegate(UserTriggerCallback);
-			charIntroBones.RegisterUserTriggerDelegate(UserTriggerCallback);
+			if(charIntroBones!=null)
+				charIntroBones.RegisterUserTriggerDelegate(UserTriggerCallback);
 			charCheckpointBones.RegisterUserTriggerDelegate(UserTriggerCallback);
 			
 			SwitchToIntro();
@@ -1182,6 +1184,8 @@ namespace Runner
 			}
 					
 			state = ECharacterState.running;
+			// Landing closes the double-jump window.
+			secondJumpValid = false;
 			CharAnim("Run");
 		}
 

@@ -85,6 +85,7 @@ namespace Runner
 	{
 		
 		CharacterManager manager;
+		bool inZone;
 
 		public Animation anchorAnimation;
 		public BoneAnimation characterAnimation;
@@ -112,6 +113,7 @@ namespace Runner
 				// OnTriggerExit restores speed 1.
 				anchorAnimation["anim_JumpFall"].speed = 0f;
 				manager.isInvincible = true;
+				inZone = true;
 			}
 			if(c.tag == "LandZone")
 			{
@@ -123,6 +125,7 @@ namespace Runner
 				characterAnimation.Play("CHAR_Lee_Land");
 				anchorAnimation["anim_JumpFall"].speed = 0f;
 				manager.isInvincible = true;
+				inZone = true;
 			}
 		}
 
@@ -131,9 +134,10 @@ namespace Runner
 			if(manager == null)return;
 			
 			// Leaving either zone resumes the fall animation and ends invincibility, whichever
-			// zone was entered.
-			if(c.tag == "SlideZone" || c.tag == "LandZone")
+			// zone was entered; an entry that was ignored has nothing to undo.
+			if((c.tag == "SlideZone" || c.tag == "LandZone") && inZone)
 			{
+				inZone = false;
 				anchorAnimation["anim_JumpFall"].speed = 1f;
 				characterAnimation.Play("CHAR_Lee_JumpHang");
 				manager.isInvincible = false;

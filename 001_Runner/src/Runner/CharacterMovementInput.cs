@@ -96,9 +96,12 @@ namespace Runner
 	
 			if(contact.contactMode == UIObject.EHitType.released || contact.contactMode == UIObject.EHitType.releasedAway)
 			{
-				if(pressCount > 0 && contact.inputIndex == currentIndex)
+				// Every finger's release is counted off; only the tracked finger's can fire a move.
+				if(pressCount > 0)
 				{
 					pressCount = (pressCount == 0 ? 0 : pressCount - 1);
+					if(contact.inputIndex != currentIndex)
+						return;
 
 					// A release fires on the smaller swipeMagnitudeMin when releasable; otherwise
 					// tapMode picks a side from the release point.

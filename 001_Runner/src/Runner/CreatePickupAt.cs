@@ -54,7 +54,10 @@ namespace Runner
 				if(t != null)
 					createdBase = t.gameObject;
 				else
+				{
 					Debug.LogWarning("problem getting pickup from pool");
+					return;
+				}
 			}
 			else
 			{

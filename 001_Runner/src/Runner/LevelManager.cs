@@ -113,6 +113,7 @@ namespace Runner
 			{
 				Destroy(obj);
 			}
+			levelObjects.Clear();
 		}
 
 		public IEnumerator ClearLevelEnum()
@@ -127,6 +128,7 @@ namespace Runner
 			{
 				Destroy(obj);
 			}
+			levelObjects.Clear();
 		}
 
 		float levelTime = 0f;

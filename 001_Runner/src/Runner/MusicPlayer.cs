@@ -196,22 +196,23 @@ public class MusicPlayer : Singleton<MusicPlayer> {
 			return;
 		}
 		InitSource ();
-		// Asking for the clip already on the primary source does nothing, so re-triggering never
-		// restarts it.
-		if((primarySource == 1 ? mySource1.clip : mySource2.clip) == clip){
+		// Asking for the clip already playing on the primary source does nothing, so re-triggering
+		// never restarts it; a stopped one starts again.
+		AudioSource primary = primarySource == 1 ? mySource1 : mySource2;
+		if(primary.isPlaying && primary.clip == clip){
 			return;
 		}
 		
 		if(primarySource == 1){
 			mySource2.clip = clip;
-			// The delay is cast to a whole number, so any fraction is dropped.
-			mySource2.Play ((ulong)delay);
+			// The delay is in seconds.
+			mySource2.PlayDelayed (delay);
 			targetS2Vol = volume;
 			mySource2.loop = looping;
 			primarySource = 2;
 		} else {
 			mySource1.clip = clip;
-			mySource1.Play ((ulong)delay);
+			mySource1.PlayDelayed (delay);
 			targetS1Vol = volume;
 			mySource1.loop = looping;
 			primarySource = 1;
@@ -262,7 +263,7 @@ public class MusicPlayer : Singleton<MusicPlayer> {
 			return;
 		}
 		myAmbientSource.clip = clip;
-		myAmbientSource.Play ((ulong)delay);
+		myAmbientSource.PlayDelayed (delay);
 		myAmbientSource.loop = looping;
 		ambientSourceVol = volume;
 		ambientFadeVol = 0f;

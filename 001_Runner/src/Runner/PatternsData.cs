@@ -132,8 +132,12 @@ namespace Runner
 		{
 			List<ObstaclePattern> retVal = new List<ObstaclePattern>();
 
-			// If the level was never fetched, Find returns null and the loop below throws.
+			// A level that was never fetched has no patterns.
 			LevelData levelData = levels.Find( l => l.forLevel == level);
+			if (levelData == null)
+			{
+				return retVal;
+			}
 
 			foreach( LevelPatternData pattern in levelData.patterns)
 			{
@@ -304,23 +308,33 @@ namespace Runner
 							// The two-digit prefix is checked first because "DIF_" also matches
 							// it; for example "DIF_03Spikes" becomes name "Spikes" with generation
 							// 3.
-							if( patternData.patternName.StartsWith("DIF_0"))
+							// A record whose prefix is not followed by a number, or is too short
+							// for one, throws here and is left out.
+							try
 							{
-								patternData.patternName = patternData.patternName.Remove(0 , 5);
-								string gen = patternData.patternName.Substring( 0, 1);
-								patternData.patternName = patternData.patternName.Remove(0 , 1);
-								generation = int.Parse( gen);
-								Debug.Log("less than 10 difficulty - " + generation);
-							}
-							else if( patternData.patternName.StartsWith("DIF_"))
-							{
-								// For example "DIF_12Spikes" becomes name "Spikes" with generation
-								// 12; a non-numeric pair makes int.Parse throw.
-								patternData.patternName = patternData.patternName.Remove(0 , 4);
+								if( patternData.patternName.StartsWith("DIF_0"))
+								{
+									patternData.patternName = patternData.patternName.Remove(0 , 5);
+									string gen = patternData.patternName.Substring( 0, 1);
+									patternData.patternName = patternData.patternName.Remove(0 , 1);
+									generation = int.Parse( gen);
+									Debug.Log("less than 10 difficulty - " + generation);
+								}
+								else if( patternData.patternName.StartsWith("DIF_"))
+								{
+									// For example "DIF_12Spikes" becomes name "Spikes" with generation
+									// 12; a non-numeric pair makes int.Parse throw.
+									patternData.patternName = patternData.patternName.Remove(0 , 4);
 
-								string gen = patternData.patternName.Substring( 0, 2);
-								patternData.patternName = patternData.patternName.Remove(0 , 2);
-								generation = int.Parse( gen);
+									string gen = patternData.patternName.Substring( 0, 2);
+									patternData.patternName = patternData.patternName.Remove(0 , 2);
+									generation = int.Parse( gen);
+								}
+							}
+							catch
+							{
+								Debug.LogWarning("difficulty record without a number, skipped : " + p.Get<string>("pattern"));
+								continue;
 							}
 
 							// Prefixed records are held back until every base record of the level

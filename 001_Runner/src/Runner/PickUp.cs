@@ -31,9 +31,9 @@ namespace Runner
 		{
 			foreach(PickUp pu in activePickups)
 			{
-				// Throws if an enabled pickup has no visual yet, because myVisualObject is used
-				// without a null check.
-				pu.myVisualObject.SetupVisuals(pushEvent);
+				// A pickup with no visual yet is skipped; its Init replays the stored events.
+				if(pu.myVisualObject != null)
+					pu.myVisualObject.SetupVisuals(pushEvent);
 			}
 			activeEvents.Add(pushEvent);
 		}
@@ -43,7 +43,8 @@ namespace Runner
 		{
 			foreach(PickUp pu in activePickups)
 			{
-				pu.myVisualObject.SetupVisuals(pushEvent);
+				if(pu.myVisualObject != null)
+					pu.myVisualObject.SetupVisuals(pushEvent);
 			}
 		}
 
@@ -55,7 +56,8 @@ namespace Runner
 		{
 			foreach(PickUp pu in activePickups)
 			{
-				pu.myVisualObject.SetupVisuals(pushEvent);
+				if(pu.myVisualObject != null)
+					pu.myVisualObject.SetupVisuals(pushEvent);
 			}
 			activeEvents.Remove(endEvent);
 		}

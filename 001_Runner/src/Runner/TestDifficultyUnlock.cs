@@ -18,12 +18,14 @@ namespace Runner{
 			yield return new WaitForSeconds (0.1f);
 
 			bool completed = false;
-			// The handler is added on every enable and never removed.
-			mainMenu.onShowComplete += delegate{
+			// The handler is removed once the menu has shown, so enables do not pile them up.
+			InterfaceLayer.VoidDelegate shown = delegate{
 				completed = true;
 			};
+			mainMenu.onShowComplete += shown;
 
 			while(!completed){yield return null;}
+			mainMenu.onShowComplete -= shown;
 			
 			yield return null;
 

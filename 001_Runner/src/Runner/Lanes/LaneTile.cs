@@ -870,6 +870,10 @@ namespace Runner.Lanes
                 Debug.LogWarning("instantiating instead of pooling");
                 makingObject = (GameObject)GameObject.Instantiate(prefab);
             }
+            if (makingObject == null)
+            {
+                return false;
+            }
 
             MultiTileDecoration multi = makingObject.GetComponentInChildren<MultiTileDecoration>();
             bool canDecorate = true;
@@ -994,6 +998,10 @@ namespace Runner.Lanes
             {
                 Debug.LogWarning("pool spawn failed for " + prefab.name);
                 makingObject = (GameObject)GameObject.Instantiate(prefab);
+            }
+            if (makingObject == null)
+            {
+                return false;
             }
 
             MultiTileDecoration multi = makingObject.GetComponentInChildren<MultiTileDecoration>();

@@ -247,6 +247,13 @@ namespace Runner.Lanes
 							uvs[vertexIndex + 2] = tileUV[2];
 							uvs[vertexIndex + 3] = tileUV[3];
 						}
+						else
+						{
+							uvs[vertexIndex] = Vector2.zero;
+							uvs[vertexIndex + 1] = Vector2.zero;
+							uvs[vertexIndex + 2] = Vector2.zero;
+							uvs[vertexIndex + 3] = Vector2.zero;
+						}
 
 						if (tileUV2 != null && tileUV2.Length == 4)
 						{

@@ -169,7 +169,7 @@ namespace Runner.Lanes
 			{
 				get
 				{
-					if (activeRow >= data.Count || activeRow <= 0)
+					if (activeRow > data.Count || activeRow <= 0)
 						return null;
 					return data[activeRow - 1];
 				}

@@ -35,6 +35,10 @@ namespace Runner.Lanes {
 
 		public void RefreshPatternList( ){
 			this.patterns = PatternsData.Instance.GetPatternsForLevel( LevelManager.Instance.level, LevelManager.difficultyIndex );
+			// A refresh starts over: the earlier star layouts and per-lane-count lists are dropped.
+			this.starPatterns.Clear();
+			this.laneSizePatterns.Clear();
+			this.laneSizeStarGrabs.Clear();
 			// The loop walks backwards so that RemoveAt does not shift entries that have not been
 			// checked yet. StarGrab layouts end up only in starPatterns.
 			for( int i = this.patterns.Count-1; i >= 0; i -- ){
@@ -121,8 +125,9 @@ namespace Runner.Lanes {
 		protected ObstaclePattern GetPattern( int laneCount, string specifiedPattern )
 		{
 			List<ObstaclePattern> lanesPatterns = null;
-			// Per-lane-count lists are built once and cached. Later edits to patterns or
-			// starPatterns are not seen for a lane count that is already cached.
+			// Per-lane-count lists are built once and cached until the next RefreshPatternList.
+			// Other edits to patterns or starPatterns are not seen for a lane count that is already
+			// cached.
 			if( laneSizePatterns.TryGetValue(laneCount, out lanesPatterns) == false ) {
 				lanesPatterns = new List<ObstaclePattern>();
 				foreach( ObstaclePattern pattern in this.patterns ) {

@@ -996,9 +996,10 @@ namespace Runner.Lanes
             {
                 List<LaneTile> checkable = new List<LaneTile>();
                 
+                // Only the newest row counts: a lane that a shift left behind keeps its old last tile.
                 foreach(KeyValuePair<int, LaneTile> lt in lastInLane)
                 {
-                    if(lt.Value.tileTag == ETileTags.runable)
+                    if(lt.Value.tileTag == ETileTags.runable && lt.Value.tileNumber == activeTileNumber)
                     {
                         checkable.Add(lt.Value);
                     }
@@ -1041,8 +1042,9 @@ namespace Runner.Lanes
                             }
                         }
                     }
-                    // The high-trail step runs once per runnable lane here, not once per row, so a
-                    // wait or trail counter can drop by several in one row.
+                    // The high-trail step runs once per row, on its first runnable lane.
+                    if(i > 0)
+                        continue;
                     if(waitHighRemaining > 0)
                     {
                         waitHighRemaining--;
@@ -1079,7 +1081,8 @@ namespace Runner.Lanes
         {
             foreach(KeyValuePair<int, LaneTile> kvp in lastInLane)
             {
-                if(kvp.Value != null)
+                // As for obstacles, a lane left behind by a shift is skipped.
+                if(kvp.Value != null && kvp.Value.tileNumber == activeTileNumber)
                 {
                     List<StringInt> rows = null;
 
@@ -1297,7 +1300,7 @@ namespace Runner.Lanes
                 return;
 
             // Write cursors restart each frame, so this frame's data overwrites last frame's slots
-            // instead of growing the buffers.
+            // instead of growing the buffers; the slots it does not reach are cut off below.
             for(int j = 0; j < activeVertexIndex.Count; j++)
             {
                 activeVertexIndex[j].index = 0;
@@ -1445,6 +1448,12 @@ namespace Runner.Lanes
                 if(mfd == null)
                     continue;
 
+                // Slots past this frame's write cursor hold an earlier frame's data, so they go.
+                int used = activeVertexIndex.Find(a => a.m == kvp.Key).index;
+                kvp.Value.vertices.RemoveRange(used, kvp.Value.vertices.Count - used);
+                kvp.Value.normals.RemoveRange(used, kvp.Value.normals.Count - used);
+                kvp.Value.uvs.RemoveRange(used, kvp.Value.uvs.Count - used);
+                kvp.Value.tris.RemoveRange((used / 4) * 6, kvp.Value.tris.Count - (used / 4) * 6);
                 mfd.Generate(kvp.Value);
             }
 
