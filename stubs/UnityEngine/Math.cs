@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+			return ToString("F1");
 		}
 
 		public string ToString(string format)
