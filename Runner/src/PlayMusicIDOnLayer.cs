@@ -29,7 +29,7 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 	}
 	
 	public string whenIn;
-	public MCC[] conditionalIn;
+	public MusicCondition[] conditionalIn;
 	
 	/// <summary>
 	/// whenIn plays first, then the first matching conditional entry. A later Play replaces the
@@ -41,18 +41,18 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 		}
 		
 		// Only the first entry whose watched object's own active flag matches whenActive is used.
-		foreach(MCC mcc in conditionalIn){
-			if(mcc.watch == null){
+		foreach(MusicCondition condition in conditionalIn){
+			if(condition.watch == null){
 				continue;
 			}
-			if(mcc.watch.activeSelf){
-				if(mcc.whenActive){
-					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+			if(condition.watch.activeSelf){
+				if(condition.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (condition.musicID);
 					break;
 				}
 			} else {
-				if(!mcc.whenActive){
-					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+				if(!condition.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (condition.musicID);
 					break;
 				}
 			}
@@ -61,7 +61,7 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 	
 
 	public string whenOut;
-	public MCC[] conditionalOut;
+	public MusicCondition[] conditionalOut;
 	
 	/// <summary>
 	/// Follows the same order as Show: the fixed ID first, then the first matching conditional
@@ -72,18 +72,18 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 			Runner.MusicPlayer.Instance.PlayForID (whenOut);
 		}
 		
-		foreach(MCC mcc in conditionalOut){
-			if(mcc.watch == null){
+		foreach(MusicCondition condition in conditionalOut){
+			if(condition.watch == null){
 				continue;
 			}
-			if(mcc.watch.activeSelf){
-				if(mcc.whenActive){
-					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+			if(condition.watch.activeSelf){
+				if(condition.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (condition.musicID);
 					break;
 				}
 			} else {
-				if(!mcc.whenActive){
-					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+				if(!condition.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (condition.musicID);
 					break;
 				}
 			}
@@ -91,7 +91,7 @@ public class PlayMusicIDOnLayer : MonoBehaviour {
 	}
 	
 	[System.Serializable]
-	public class MCC{
+	public class MusicCondition{
 		public string musicID;
 		public GameObject watch;
 		public bool whenActive = true;

@@ -102,8 +102,8 @@ namespace RunnerHost
 		{
 			PlayMusicIDOnLayer music = layer.AddComponent<PlayMusicIDOnLayer>();
 			music.whenIn = id;
-			music.conditionalIn = new PlayMusicIDOnLayer.MCC[0];
-			music.conditionalOut = new PlayMusicIDOnLayer.MCC[0];
+			music.conditionalIn = new PlayMusicIDOnLayer.MusicCondition[0];
+			music.conditionalOut = new PlayMusicIDOnLayer.MusicCondition[0];
 		}
 
 		static void SetLabelOnClick(GameObject button, UILabel label, string text)

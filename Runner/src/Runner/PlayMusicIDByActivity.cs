@@ -4,29 +4,29 @@ namespace Runner {
 public class PlayMusicIDByActivity : MonoBehaviour {
 	
 	[System.Serializable]
-	public class MCC{
+	public class MusicCondition{
 		public string musicID;
 		public GameObject watch;
 		public bool whenActive = true;
 	}
-	public MCC[] music;
+	public MusicCondition[] music;
 
 	// Use this for initialization
 	void Start () {
 		// Only the first entry whose watched object's own active flag matches whenActive plays.
 		// activeSelf ignores the parents' state.
-		foreach(MCC mcc in music){
-			if(mcc.watch == null){
+		foreach(MusicCondition condition in music){
+			if(condition.watch == null){
 				continue;
 			}
-			if(mcc.watch.activeSelf){
-				if(mcc.whenActive){
-					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+			if(condition.watch.activeSelf){
+				if(condition.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (condition.musicID);
 					break;
 				}
 			} else {
-				if(!mcc.whenActive){
-					Runner.MusicPlayer.Instance.PlayForID (mcc.musicID);
+				if(!condition.whenActive){
+					Runner.MusicPlayer.Instance.PlayForID (condition.musicID);
 					break;
 				}
 			}
