@@ -115,11 +115,11 @@ public class InterfaceLayer : MonoBehaviour {
 		colliderTrackers = null;
 	}
 	
-	public class EnumClass
+	public class TransitionRoutine
     {
 		public IEnumerator e;
 		public uiElementTransition tran;
-		public EnumClass(IEnumerator ie, uiElementTransition uiTran)
+		public TransitionRoutine(IEnumerator ie, uiElementTransition uiTran)
         {
 			e = ie;
 			tran = uiTran;
@@ -135,9 +135,9 @@ public class InterfaceLayer : MonoBehaviour {
 		tranState = ETransitionState.tranIn;
 		
 		uiElementTransition[] elements = gameObject.GetComponentsInChildren<uiElementTransition>(true);
-		List<EnumClass> enums = new List<EnumClass>();
+		List<TransitionRoutine> enums = new List<TransitionRoutine>();
 		foreach (uiElementTransition t in elements)
-			enums.Add(new EnumClass(t.TransitionIn(), t));
+			enums.Add(new TransitionRoutine(t.TransitionIn(), t));
 		
 		//start the first transition immediately
 		for (int i = enums.Count-1; i >= 0; i--)
@@ -220,9 +220,9 @@ public class InterfaceLayer : MonoBehaviour {
 		
 		// Enumerators are created after a one-frame delay, so the first step of each
 		// out-transition runs a frame late.
-		List<EnumClass> enums = new List<EnumClass>();
+		List<TransitionRoutine> enums = new List<TransitionRoutine>();
 		foreach (uiElementTransition t in elements)
-			enums.Add(new EnumClass(t.TransitionOut(), t));
+			enums.Add(new TransitionRoutine(t.TransitionOut(), t));
 
 		//go until no more enums left
 		int counter = 0;
