@@ -41,10 +41,10 @@ namespace Runner.Lanes
         {
             // Numbers the lanes around zero. With 5 setups they become -2..2; with 4 setups they
             // become -2..1, so the extra lane falls on the negative side.
-            int center = -(lanesSetups.Count / 2);
+            int lowestLane = -(lanesSetups.Count / 2);
             for (int i = 0; i < lanesSetups.Count; i++)
             {
-                lanesSetups[i].laneNumber = center + i;
+                lanesSetups[i].laneNumber = lowestLane + i;
             }
         }
 
@@ -426,8 +426,8 @@ namespace Runner.Lanes
         private bool activelyShifting = false;
         private bool beenAdjusted = false;
         private int rowsWithoutObstacles = 0;
-        private int tempInt1 = 0;
-        private float tempFloat1 = 0f;
+        private int trackerIndex = 0;
+        private float overshoot = 0f;
         private int minRowsBeforeShift = 0;
         private int availableAfter = 0;
         
@@ -452,13 +452,13 @@ namespace Runner.Lanes
                 for(int i = 0; i < lanes.Count; i++)
                     trackers.Add(new TileLaneTracker(null));
             }
-            tempInt1 = 0;
+            trackerIndex = 0;
             // Relies on listedLanes having exactly lanes.Count entries, which RefreshLaneList
             // keeps true.
             for(int j = 0; j < listedLanes.Count; j++)
             {
-                trackers[tempInt1].Set(listedLanes[j].tiles);
-                tempInt1++;
+                trackers[trackerIndex].Set(listedLanes[j].tiles);
+                trackerIndex++;
                 
                 for(int i = 0; i < listedLanes[j].tiles.Count; i++)
                 {
@@ -529,10 +529,10 @@ namespace Runner.Lanes
                 // The overshoot places the new row slightly short of the far end. For example,
                 // 0.05 accumulated with a gap of .02 gives .03 overshoot, so the row starts at
                 // .97.
-                tempFloat1 = traveledSinceLastCreation - tileGap;
+                overshoot = traveledSinceLastCreation - tileGap;
 
                 if(gGround)
-                    CreateGroundRow(1f - tempFloat1);
+                    CreateGroundRow(1f - overshoot);
                 if(gObstacles)
                     GenerateObstacles();
                 if(gDecorate)
@@ -617,30 +617,30 @@ namespace Runner.Lanes
             }
             if(clearForLanesAdjustment)
             {
-                int laneTrack = 0;
+                int runnableLaneCount = 0;
                 foreach(ListedLane ll in listedLanes)
                 {
                     if(ll.tiles.Count == 0)
                         continue;
                     if(ll.tiles[ll.tiles.Count - 1].tileTag == ETileTags.runable)
                     {
-                        laneTrack++;
+                        runnableLaneCount++;
                     }
                 }
                 // With one or no runnable lane, shifting is held off for 10 more qualifying
                 // checks.
-                if(laneTrack <= 1)
+                if(runnableLaneCount <= 1)
                 {
                     availableAfter = 10;
                 }
-                if(availableAfter <= 0 && laneTrack > 1 && ! DecorativePatterns.hasRunningPatterns && !ObstaclePatterns.isRunningPattern)
+                if(availableAfter <= 0 && runnableLaneCount > 1 && ! DecorativePatterns.hasRunningPatterns && !ObstaclePatterns.isRunningPattern)
                 {
                     activelyShifting = true;
                 }
                 // The first pass that passes this check shifts the lane window. The next one
                 // places the row and closes the window, so exactly one shift happens per window.
                 if(availableAfter <= 0
-                    && laneTrack > 1
+                    && runnableLaneCount > 1
                     && rowsWithoutObstacles >= 2
                     && !DecorativePatterns.hasRunningPatterns
                     && !ObstaclePatterns.isRunningPattern
@@ -721,12 +721,12 @@ namespace Runner.Lanes
                     string use = null, patName = null;
                     if(activelyShifting && !string.IsNullOrEmpty(lanePattern.listDuringShift))
                     {
-                        LanePatterns.PatternList plift = lanePattern.patternLists.Find((LanePatterns.PatternList lp) => {
+                        LanePatterns.PatternList shiftList = lanePattern.patternLists.Find((LanePatterns.PatternList lp) => {
                             return lp.listName == lanePattern.listDuringShift;
                         });
-                        if(plift != null)
+                        if(shiftList != null)
                         {
-                            patName = plift.randomPattern;
+                            patName = shiftList.randomPattern;
                         }
                         if(patName == null)
                         {
@@ -1025,8 +1025,8 @@ namespace Runner.Lanes
                         {
                             // Lane lists are keyed by centered lane, so the world lane is
                             // converted first.
-                            int fixedLane = WorldToCenterLane(checkable[i].laneNumber);
-                            lanesLists.SetList(fixedLane, spawn.obstacleData.laneListSetTo);
+                            int centeredLane = WorldToCenterLane(checkable[i].laneNumber);
+                            lanesLists.SetList(centeredLane, spawn.obstacleData.laneListSetTo);
                         }
                         if(spawn.obstacleData.validObstacle)
                         {
@@ -1272,17 +1272,17 @@ namespace Runner.Lanes
         /// </summary>
         private void AddTilePieceForData(LaneTile lt)
         {
-            tilesForDataArray.Add(lt);
+            tilesForData.Add(lt);
         }
 
-        private List<LaneTile> tilesForDataArray = new List<LaneTile>();
+        private List<LaneTile> tilesForData = new List<LaneTile>();
         private List<LaneTile>[] tilesForMeshArray = null;
         private GameObject tempGameObject = null;
         private Material tempMaterial = null;
         private List<MeshData> raisedMeshGenerationData = null;
 
         private Dictionary<Material, MeshData> raisedMeshes = new Dictionary<Material, MeshData>();
-        private List<IndexClass> activeVertexIndex = new List<IndexClass>();
+        private List<MaterialVertexIndex> activeVertexIndex = new List<MaterialVertexIndex>();
         private Dictionary<Material, MeshFromData> meshObjects = new Dictionary<Material, MeshFromData>();
         
         /// <summary>
@@ -1306,7 +1306,7 @@ namespace Runner.Lanes
                 activeVertexIndex[j].index = 0;
             }
 
-            IndexClass recycled = null;
+            MaterialVertexIndex recycled = null;
 
             for(int i = 0; i < tilesForMeshArray.Length; i++)
             {
@@ -1325,7 +1325,7 @@ namespace Runner.Lanes
                     {
                         if(generateMeshes)
                         {
-                            meshes[j].Generate(tilesForMeshArray[i], tilesForDataArray, laneGap, tileGap, out raisedMeshGenerationData, newRow);
+                            meshes[j].Generate(tilesForMeshArray[i], tilesForData, laneGap, tileGap, out raisedMeshGenerationData, newRow);
                         }
                         newRow = true;
                         break;
@@ -1339,7 +1339,7 @@ namespace Runner.Lanes
                     ltm.forMaterial = tempMaterial;
                     if(generateMeshes)
                     {
-                        ltm.Generate(tilesForMeshArray[i], tilesForDataArray, laneGap, tileGap, out raisedMeshGenerationData, newRow);
+                        ltm.Generate(tilesForMeshArray[i], tilesForData, laneGap, tileGap, out raisedMeshGenerationData, newRow);
                     }
                     meshes.Add(ltm);
                 }
@@ -1363,7 +1363,7 @@ namespace Runner.Lanes
 
                             recycled = null;
                             recycled = activeVertexIndex.Find(
-                                delegate(IndexClass a)
+                                delegate(MaterialVertexIndex a)
                                 {
                                     return ((a.m == addTo.forMaterial));                                    
                                 }
@@ -1371,7 +1371,7 @@ namespace Runner.Lanes
 
                             if(recycled == null)
                             {
-                                recycled = new IndexClass(addTo.forMaterial, 0);
+                                recycled = new MaterialVertexIndex(addTo.forMaterial, 0);
                                 activeVertexIndex.Add(recycled);
                             }else
                             {
@@ -1384,7 +1384,7 @@ namespace Runner.Lanes
 
                         recycled = null;
                         recycled = activeVertexIndex.Find(
-                            delegate(IndexClass a)
+                            delegate(MaterialVertexIndex a)
                             {
                                 return ((a.m == addTo.forMaterial));                                    
                             }
@@ -1517,7 +1517,7 @@ namespace Runner.Lanes
         /// </summary>
         private bool AddTilePieceForGeneration(LaneTile lt)
         {
-            tilesForDataArray.Remove(lt);
+            tilesForData.Remove(lt);
             
             Material m = lt.myMaterial;
             if(m != null)
@@ -1546,7 +1546,7 @@ namespace Runner.Lanes
         /// </summary>
         private bool RemoveTilePieceForGeneration(LaneTile lt)
         {
-            tilesForDataArray.Remove(lt);
+            tilesForData.Remove(lt);
 
             Material m = lt.myMaterial;
             if(m != null)
@@ -1617,18 +1617,18 @@ namespace Runner.Lanes
         /// <summary>
         /// Write position into the shared vertex buffer for one material.
         /// </summary>
-        private class IndexClass
+        private class MaterialVertexIndex
         {
             public Material m;
             public int index;
 
-            public IndexClass()
+            public MaterialVertexIndex()
             {
                 m = null;
                 index = 0;
             }
 
-            public IndexClass(Material mat, int ind)
+            public MaterialVertexIndex(Material mat, int ind)
             {
                 m = mat;
                 index = ind;
