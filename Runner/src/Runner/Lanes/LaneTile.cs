@@ -40,7 +40,7 @@ namespace Runner.Lanes
         public Transform _parent;
         public LaneTile previousTile, nextTile;
 
-        private bool toDespawnDeoration = false;
+        private bool toDespawnDecoration = false;
 
         protected GroundTilePattern myPattern;
         protected int patternNumber;
@@ -55,7 +55,7 @@ namespace Runner.Lanes
         /// This constructor does not call Advance, so worldPosition keeps its off-screen default
         /// until the tile is first advanced.
         /// </summary>
-        public LaneTile(GroundTilePattern pattern, int patternIndex, int centralLaneNum, int tileNum, float startPercent)
+        public LaneTile(GroundTilePattern pattern, int patternIndex, int centralLaneNum, int tileNum, float beginAt)
         {
             centralAlignedLaneNumber = centralLaneNum;
             laneNumber = Singleton<SplineLanes>.Instance.CenterToWorldLane(centralAlignedLaneNumber);
@@ -63,7 +63,7 @@ namespace Runner.Lanes
             myPattern = pattern;
             patternNumber = patternIndex;
 
-            currentPercentage = startPercent;
+            currentPercentage = beginAt;
         }
 
         public LaneTile(GroundTilePattern pattern, string transitionFromPattern, int patternIndex, int centralLaneNum, int tileNum, float beginAt, float startGenerate, float destroyPercent, float laneOffsetValue)
@@ -237,8 +237,7 @@ namespace Runner.Lanes
                 {
                     return null;
                 }
-                var spriteDefinitions = opaqueData.spriteDefinitions;
-                foreach (tk2dSpriteDefinition def in spriteDefinitions)
+                foreach (tk2dSpriteDefinition def in opaqueData.spriteDefinitions)
                 {
                     if (def.name == tileName)
                     {
@@ -312,8 +311,7 @@ namespace Runner.Lanes
                     {
                         if (!string.IsNullOrEmpty(o.data.overlayName))
                         {
-                            var specialDefinitions = overlayData.spriteDefinitions;
-                            foreach (tk2dSpriteDefinition def in specialDefinitions)
+                            foreach (tk2dSpriteDefinition def in overlayData.spriteDefinitions)
                             {
                                 if (def.name == o.data.overlayName)
                                 {
@@ -336,8 +334,7 @@ namespace Runner.Lanes
                     }
                     if (!string.IsNullOrEmpty(overlayName))
                     {
-                        var specialDefinitions = overlayData.spriteDefinitions;
-                        foreach (tk2dSpriteDefinition def in specialDefinitions)
+                        foreach (tk2dSpriteDefinition def in overlayData.spriteDefinitions)
                         {
                             if (def.name == overlayName)
                             {
@@ -395,8 +392,7 @@ namespace Runner.Lanes
                 {
                     return null;
                 }
-                var definitions = overlayData.spriteDefinitions;
-                foreach (tk2dSpriteDefinition def in definitions)
+                foreach (tk2dSpriteDefinition def in overlayData.spriteDefinitions)
                 {
                     if (def.name == tileName)
                     {
@@ -477,7 +473,7 @@ namespace Runner.Lanes
             // A decoration that AddDecorativeObject refused because a neighbouring tile was taken
             // is only released here, on the next advance, so it must be handled before the
             // end-of-tile check below.
-            if (toDespawnDeoration)
+            if (toDespawnDecoration)
             {
                 if (decorativeObjectTransform != null)
                 {
@@ -493,7 +489,7 @@ namespace Runner.Lanes
                     }
                 }
                 decorativeObjectTransform = null;
-                toDespawnDeoration = false;
+                toDespawnDecoration = false;
             }
 
             if (currentPercentage < endPercent)
@@ -628,18 +624,18 @@ namespace Runner.Lanes
         public void AdvanceObjectData()
         {
             ObjectOnTile o = null;
-            int dev;
+            int tileStep;
             for (int i = objects.Count - 1; i >= 0; i--)
             {
                 o = objects[i];
-                dev = o.data.Advance(this);
-                if (dev < -1 || dev > 1)
+                tileStep = o.data.Advance(this);
+                if (tileStep < -1 || tileStep > 1)
                 {
                     Debug.LogError("error here");
                 }
                 // Both tiles whose object list changes drop their cached overlay UVs, because the
                 // overlay can come from an object's overlayName.
-                switch (dev)
+                switch (tileStep)
                 {
                     case -1:
                         if (previousTile == null)
@@ -855,7 +851,7 @@ namespace Runner.Lanes
                 return false;
             }
             Transform t;
-            toDespawnDeoration = false;
+            toDespawnDecoration = false;
             GameObject makingObject = null;
             if (PoolManager.Pools.TryGetValue("DecorativeObjects", out decorationPool))
             {
@@ -897,7 +893,7 @@ namespace Runner.Lanes
             decorativeObjectTransform = makingObject.transform;
             if (decorativeObjectTransform != null && !canDecorate)
             {
-                toDespawnDeoration = true;
+                toDespawnDecoration = true;
                 return false;
             }
             decorativeObjectTransform.parent = _parent;
