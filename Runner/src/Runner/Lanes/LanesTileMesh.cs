@@ -29,7 +29,7 @@ namespace Runner.Lanes
 	/// </summary>
 	public class ArraysForInt
 	{
-		public int value;
+		public int vertexCount;
 		public Vector3[] vertices;
 		public Vector3[] normals;
 		public Vector2[] uvs;
@@ -144,7 +144,7 @@ namespace Runner.Lanes
 			if (vertices == null || vertices.Length != vertCount)
 			{
 				refreshAll = true;
-				ArraysForInt arraysForInt = arrays.Find(a=>a.value == vertCount);
+				ArraysForInt arraysForInt = arrays.Find(a=>a.vertexCount == vertCount);
 				if (arraysForInt != null)
 				{
 					vertices = arraysForInt.vertices;
@@ -168,7 +168,7 @@ namespace Runner.Lanes
 					// Two triangles, six indices, per four-vertex quad.
 					tris = new int[ (vertCount/4) * 6];
 					arraysForInt = new ArraysForInt();
-					arraysForInt.value = vertCount;
+					arraysForInt.vertexCount = vertCount;
 					arraysForInt.vertices = vertices;
 					arraysForInt.normals = normals;
 					arraysForInt.uvs = uvs;
@@ -200,11 +200,11 @@ namespace Runner.Lanes
 				}
 				else
 				{
-					Vector3 normGetter = laneTile.worldNear - gapDifference + tempV3;
-					Vector3 side2Norm = laneTile.worldNear + gapDifference + tempV3;																				
-					Vector3 side2 = laneTile.worldFar + gapDifference + tempV3;
+					Vector3 nearLeft = laneTile.worldNear - gapDifference + tempV3;
+					Vector3 nearRight = laneTile.worldNear + gapDifference + tempV3;																				
+					Vector3 farRight = laneTile.worldFar + gapDifference + tempV3;
 					
-					norm = Vector3.Cross(normGetter - side2, normGetter - side2Norm);
+					norm = Vector3.Cross(nearLeft - farRight, nearLeft - nearRight);
 					// Flipped so the normal always points upward whatever the corner winding.
 					if (norm.y < 0f)
 						norm = -norm;
@@ -214,8 +214,8 @@ namespace Runner.Lanes
 				
 			}
 
-			List<TileForRaise> rais = new List<TileForRaise>();
-			int vertIndex = 0;
+			List<TileForRaise> raisedTiles = new List<TileForRaise>();
+			int quadIndex = 0;
 			for (int r = 0; r < tiles.Count; r++)
 			{
 				if (tiles[r].generateTile == false) 
@@ -228,7 +228,7 @@ namespace Runner.Lanes
 				int endExtend = laneTile.extendTile > 0? laneTile.extendTile : 0;
 				for (int extendI = startExtend; extendI <= endExtend; extendI++)
 				{
-					vertexIndex = vertIndex * 4;
+					vertexIndex = quadIndex * 4;
 
 					if (refreshAll)
 					{
@@ -291,7 +291,7 @@ namespace Runner.Lanes
 					
 					if (refreshAll)
 					{
-						triIndex = vertIndex * 6;
+						triIndex = quadIndex * 6;
 						tris[triIndex] = vertexIndex;
 						tris[triIndex + 1] = vertexIndex + 3;
 						tris[triIndex + 2] = vertexIndex + 1;
@@ -300,7 +300,7 @@ namespace Runner.Lanes
 						tris[triIndex + 4] = vertexIndex + 2;
 						tris[triIndex + 5] = vertexIndex + 3;
 					}
-					vertIndex++;
+					quadIndex++;
 				}
 				
 				tileUV = null;
@@ -327,13 +327,13 @@ namespace Runner.Lanes
 				{
 					// Near and far percentages are kept with the tile because the shared fields
 					// are overwritten by the next tile.
-					rais.Add(new TileForRaise(laneTile, nearPercent, farPercent));
+					raisedTiles.Add(new TileForRaise(laneTile, nearPercent, farPercent));
 				}
 			}
 
 			// Wall strips are grouped into one MeshData per material, so each material needs its
 			// own mesh.
-			foreach (TileForRaise t in rais)
+			foreach (TileForRaise t in raisedTiles)
 			{
 				laneTile = t.tile;
 				raise = laneTile.GetPattern().raisedData;
@@ -354,13 +354,13 @@ namespace Runner.Lanes
 					                                                                   ref tempFloat, 
 					                                                                   t.nearPercent) == true)
 					{
-						Vector3 side1NormUp = Vector3.Lerp(norm, tempV3, tempFloat).normalized;
+						Vector3 nearNormal = Vector3.Lerp(norm, tempV3, tempFloat).normalized;
 						if (Singleton<SplineLanes>.Instance.normalsAdaptiveTable.TryLookup(ref norm, 
 						                                                                   ref tempV3, 
 						                                                                   ref tempFloat, 
 						                                                                   t.farPercent) == true)
 						{
-							Vector3 side2NormUp = Vector3.Lerp(norm, tempV3, tempFloat).normalized;
+							Vector3 farNormal = Vector3.Lerp(norm, tempV3, tempFloat).normalized;
 							
 							bool hasValidTileData = false;
 							if (raise.data != null)
@@ -398,7 +398,7 @@ namespace Runner.Lanes
 							
 							if (hasValidTileData)
 							{
-								int tileTriIndex = data.vertices.Count;
+								int firstVertex = data.vertices.Count;
 								// wallHorizontal 0 puts the wall on the lane's left edge, 1 on the
 								// right, 0.5 in the centre.
 								Vector3 horOffset = new Vector3(Mathf.Lerp(-gapDifference.x, gapDifference.x, raise.wallHorizontal), 0f, 0f);
@@ -406,18 +406,18 @@ namespace Runner.Lanes
 								data.normals.Add(Vector3.left);
 								data.vertices.Add(laneTile.worldFar + horOffset);
 								data.normals.Add(Vector3.left);
-								data.vertices.Add(laneTile.worldNear + side1NormUp * raise.raiseHeight + horOffset);
+								data.vertices.Add(laneTile.worldNear + nearNormal * raise.raiseHeight + horOffset);
 								data.normals.Add(Vector3.left);
-								data.vertices.Add(laneTile.worldFar + side2NormUp * raise.raiseHeight + horOffset);
+								data.vertices.Add(laneTile.worldFar + farNormal * raise.raiseHeight + horOffset);
 								data.normals.Add(Vector3.left);
 								
-								data.tris.Add(tileTriIndex);
-								data.tris.Add(tileTriIndex + 2);
-								data.tris.Add(tileTriIndex + 1);
+								data.tris.Add(firstVertex);
+								data.tris.Add(firstVertex + 2);
+								data.tris.Add(firstVertex + 1);
 								
-								data.tris.Add(tileTriIndex + 2);
-								data.tris.Add(tileTriIndex + 3);
-								data.tris.Add(tileTriIndex + 1);
+								data.tris.Add(firstVertex + 2);
+								data.tris.Add(firstVertex + 3);
+								data.tris.Add(firstVertex + 1);
 							}
 						}
 					}
