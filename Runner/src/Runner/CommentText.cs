@@ -10,8 +10,8 @@ public class CommentText : MonoBehaviour {
 
 			// Length is never negative, so only the upper bound matters; a negative index would
 			// throw.
-			if (comments.Length >= 0 && comments.Length > (int)LevelManager.difficultyIndex){
-				label.text = comments[(int)LevelManager.difficultyIndex];
+			if (comments.Length >= 0 && comments.Length > LevelManager.difficultyIndex){
+				label.text = comments[LevelManager.difficultyIndex];
 			}
 		}
 	}

@@ -160,8 +160,7 @@ namespace Runner
 		{
 			// The key is built from the enum name, for example "park_completeTime". Renaming an
 			// ELevel member orphans its saved time.
-			string levelName = level+"_completeTime";
-			PlayerPrefs.SetFloat(levelName, levelTime);
+			PlayerPrefs.SetFloat(level+"_completeTime", levelTime);
 			levelTime = 0f;
 		}
 

@@ -20,7 +20,7 @@ namespace Runner
 
 			// The fetched levels, and any other level held here.
 			List<string> levelNames = new List<string>();
-			for( int lev = 0; lev < 5; lev++)
+			for( int lev = 0; lev < (int)LevelManager.ELevel.end; lev++)
 			{
 				levelNames.Add((( LevelManager.ELevel)lev).ToString());
 			}

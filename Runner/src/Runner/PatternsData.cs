@@ -223,7 +223,7 @@ namespace Runner
 
 			// The first five ELevel values are fetched one after another, each waiting for its
 			// query to finish.
-			for( var lev = 0; lev < 5; lev++)
+			for( var lev = 0; lev < (int)LevelManager.ELevel.end; lev++)
 			{
 				taskFinished = false;
 				string levelString = (( LevelManager.ELevel)lev).ToString();
@@ -341,8 +341,7 @@ namespace Runner
 							// is known, because each one attaches to its base pattern by name.
 							if (generation >= 0)
 							{
-								KeyValuePair<int, LevelPatternData> newPair = new KeyValuePair<int, LevelPatternData>( generation, patternData);
-								patternsWithDiff.Add( newPair);
+								patternsWithDiff.Add( new KeyValuePair<int, LevelPatternData>( generation, patternData));
 							}
 							else
 							{

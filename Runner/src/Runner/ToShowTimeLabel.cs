@@ -13,7 +13,7 @@ public class ToShowTimeLabel : MonoBehaviour {
 
 	void OnEnable(){
 		// Sums completion times for levels 0 to the current one, or for all five levels.
-		int upto = (uptoLevelOnly ? (int)LevelManager.Instance.level + 1 : 5);
+		int upto = (uptoLevelOnly ? (int)LevelManager.Instance.level + 1 : (int)LevelManager.ELevel.end);
 
 		float number = 0;
 		for (int i=0; i<upto; i++){
@@ -23,7 +23,7 @@ public class ToShowTimeLabel : MonoBehaviour {
 
 		seconds = (int)number;
 		// For example, 3725 seconds gives 62 minutes and 5 seconds.
-		mins = (int)seconds / (int)60;
+		mins = seconds / 60;
 		seconds = seconds % 60;
 
 		// Above 60 minutes the labels show 60:00; exactly 60 minutes still takes the normal path.

@@ -5,7 +5,7 @@ namespace Runner{
 
 		void Start () {
 			// Unlocks the next difficulty index as soon as this object starts.
-			PlayerPrefs.SetInt("unlockDifficulty" + ((int)LevelManager.difficultyIndex+1).ToString(), 1);
+			PlayerPrefs.SetInt("unlockDifficulty" + (LevelManager.difficultyIndex+1).ToString(), 1);
 		}
 	}
 }

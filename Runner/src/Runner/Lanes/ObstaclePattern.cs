@@ -113,8 +113,7 @@ namespace Runner.Lanes
 				int index = tileOn.tileNumber - startingTile;
 				if (index == 0)
 					return currentValue;
-				float realIndex = index * 1f;
-				return currentValue - realIndex;
+				return currentValue - index;
 			}
 		}
 

@@ -104,7 +104,6 @@ namespace Runner.Lanes {
 			if( ObstaclePatterns.Instance.objects.Count == 0 ) return false;
 			
 			PatternOrder order = ObstaclePatterns.Instance.patternOrder;
-			string alwaysPattern = ObstaclePatterns.Instance.alwaysPattern;
 
 			string preferredPattern = null;
 			if( order != null )
