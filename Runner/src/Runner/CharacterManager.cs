@@ -242,23 +242,23 @@ namespace Runner
 			switch(characterMode)
 			{
 			case "Lee":
-				m = modeAnimations.Find(delegate(ValidAnimationsForMode previous)
+				m = modeAnimations.Find(delegate(ValidAnimationsForMode entry)
 				{
-					return previous.mode==ECharacterMode.normal;
+					return entry.mode==ECharacterMode.normal;
 				});
 				if(m!=null&&m.animations.Contains(a))return true;
 				break;
 			case "Octo":
-				m = modeAnimations.Find(delegate(ValidAnimationsForMode previous)
+				m = modeAnimations.Find(delegate(ValidAnimationsForMode entry)
 				{
-					return previous.mode==ECharacterMode.octopus;
+					return entry.mode==ECharacterMode.octopus;
 				});
 				if(m!=null&&m.animations.Contains(a))return true;
 				break;
 			case "Magnet":
-				m = modeAnimations.Find(delegate(ValidAnimationsForMode previous)
+				m = modeAnimations.Find(delegate(ValidAnimationsForMode entry)
 				{
-					return previous.mode==ECharacterMode.magnet;
+					return entry.mode==ECharacterMode.magnet;
 				});
 				if(m!=null&&m.animations.Contains(a))return true;
 				break;
@@ -278,9 +278,9 @@ namespace Runner
 			switch(mode)
 			{
 			case ECharacterMode.normal:
-				m = modeAnimations.Find(delegate(ValidAnimationsForMode previous)
+				m = modeAnimations.Find(delegate(ValidAnimationsForMode entry)
 					{
-						return previous.mode==ECharacterMode.normal;
+						return entry.mode==ECharacterMode.normal;
 					});
 				// Only leaving Octo or Magnet can animate the switch. Either way characterMode is
 				// set right after, so later CharAnim calls use the Lee names.
@@ -294,9 +294,9 @@ namespace Runner
 				characterMode = "Lee";
 				break;
 			case ECharacterMode.octopus:
-				m = modeAnimations.Find(delegate(ValidAnimationsForMode previous)
+				m = modeAnimations.Find(delegate(ValidAnimationsForMode entry)
 					{
-						return previous.mode==ECharacterMode.octopus;
+						return entry.mode==ECharacterMode.octopus;
 					});
 				// The transition only plays when coming from Lee and the new mode has the current
 				// animation. Otherwise the mode still changes at once.
@@ -311,9 +311,9 @@ namespace Runner
 				characterMode = "Octo";
 				break;
 			case ECharacterMode.magnet:
-				m = modeAnimations.Find(delegate(ValidAnimationsForMode previous)
+				m = modeAnimations.Find(delegate(ValidAnimationsForMode entry)
 					{
-						return previous.mode==ECharacterMode.magnet;
+						return entry.mode==ECharacterMode.magnet;
 					});
 				if(characterMode=="Lee"&&m!=null&&m.animations.Contains(_activeAnimation))
 				{
@@ -804,7 +804,7 @@ namespace Runner
 					created = newThing.transform;
 					// With a target set, the new object is parented there. Otherwise it goes on
 					// the bone that fired the event. With neither, it stays at its spawn position.
-					if((bool)a.objectToSet)
+					if(a.objectToSet)
 					{
 						created.parent = a.objectToSet;
 						created.localPosition = Vector3.zero + a.localSpaceOffset;
@@ -882,8 +882,7 @@ namespace Runner
 			// Eases toward targetPos. The factor is deltaTime × speed × 12, e.g. 0.016 × 1 × 12 ≈
 			// 0.19 of the remaining gap per frame. A lane change therefore moves smoothly, while
 			// SetLane(true) snaps.
-			Vector3 p = Vector3.Lerp(transform.position,targetPos,Singleton<GameTime>.Instance.deltaTime*GameplayController.speed*12f);
-			transform.position = p;
+			transform.position = Vector3.Lerp(transform.position,targetPos,Singleton<GameTime>.Instance.deltaTime*GameplayController.speed*12f);
 			
 			// The laugh timer only runs while running and while time is not nearly frozen. It
 			// rerolls within laughRange after each play.
