@@ -63,10 +63,8 @@ public class AdaptiveFloatLookupTable<T>
                 return false;
             }
         }
-        T tempClosestValue = default( T );
-        if( table.TryGetValue( value, out tempClosestValue ) )
+        if( table.TryGetValue( value, out closestOut ) )
         {
-            closestOut = tempClosestValue;
             return true;
         }
 

@@ -8,8 +8,6 @@ public class SetVolumes : MonoBehaviour {
 		if(!PlayerPrefs.HasKey ("SoundManagerVolume")){
 			PlayerPrefs.SetFloat ("SoundManagerVolume", 1f);
 		}
-		float vol = PlayerPrefs.GetFloat ("SoundManagerVolume");
-		
-		SoundManager.SetVolume (vol);
+		SoundManager.SetVolume (PlayerPrefs.GetFloat ("SoundManagerVolume"));
 	}
 }

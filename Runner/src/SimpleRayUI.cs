@@ -26,12 +26,12 @@ public class SimpleRayUI : Singleton<SimpleRayUI>
 
     void OnEnable()
     {
-        EarlyUpdater.sender += EarlyUpdate;
+        EarlyUpdater.onEarlyUpdate += EarlyUpdate;
     }
 
     void OnDisable()
     {
-        EarlyUpdater.sender -= EarlyUpdate;
+        EarlyUpdater.onEarlyUpdate -= EarlyUpdate;
     }
 
 	/// <summary>

@@ -8,7 +8,7 @@ public class UISpriteColorIfLabelText : MonoBehaviour {
 	
 	public LabelColor[] setables;
 	public Color defaultColor = Color.white;
-	private LabelColor isSetAt;
+	private LabelColor currentMatch;
 	public UILabel label;
 	
 	private string lastText;
@@ -40,19 +40,19 @@ public class UISpriteColorIfLabelText : MonoBehaviour {
         }
 		
 		// With no match yet, a non-matching text applies defaultColor.
-		if (isSetAt == null)
+		if (currentMatch == null)
 		{
 			foreach(LabelColor tc in setables)
 			{
 				if (tc.ifText == label.text)
 				{
-					isSetAt = tc;
+					currentMatch = tc;
 					sprite.color = tc.setColor;
 					break;
 				}
 			}
 			
-			if (isSetAt == null)
+			if (currentMatch == null)
 			{
 				sprite.color = defaultColor;
 			}
@@ -60,22 +60,22 @@ public class UISpriteColorIfLabelText : MonoBehaviour {
 		else
 		{
 			// Text changed but matches the same entry, so lastText is not updated.
-			if (isSetAt.ifText == label.text)
+			if (currentMatch.ifText == label.text)
 				return;
 			
-			isSetAt = null;
+			currentMatch = null;
 			
 			foreach(LabelColor tc in setables)
 			{
 				if (tc.ifText == label.text)
 				{
-					isSetAt = tc;
+					currentMatch = tc;
 					sprite.color = tc.setColor;
 					break;
 				}
 			}
 			
-			if (isSetAt == null)
+			if (currentMatch == null)
 			{
 				sprite.color = defaultColor;
 			}
