@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Runner.Tests
 {
-	/// <summary>The "dev overlays and helpers" job: the GUI box, the one-time prefs wipe, list shifting, the weighted pick.</summary>
+	/// <summary>The dev overlays and helpers: the GUI box, the one-time prefs wipe, list shifting, the weighted pick.</summary>
 	public class HelperTests
 	{
 		[Theory]
